@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Plain data record: a type name and its grid column and row.
+/// </summary>
+public class CSwitchableObj 
+{
+	public string		type;
+	public int			column;
+	public int			row;
+}
