@@ -3010,7 +3010,7 @@ public class CGame : MonoBehaviour
 				chanceOfSpawn = RogueMode.ChanceOfPickupFromBox;
 			}
 			// The perk value is in percent; for example a value of 10 adds 0.10 to the chance.
-			chanceOfSpawn += RogueMode.RankUp.perks[(int)CRogueRankUp.ePerk.CHANCE_NORMAL].val / 100.0f;
+			chanceOfSpawn += RogueMode.RankUp.perks[(int)CRogueRankUp.ePerkType.PICKUPS_CHANCE].val / 100.0f;
 			
 			return (Random.value < chanceOfSpawn);
 		}
@@ -3026,7 +3026,7 @@ public class CGame : MonoBehaviour
 		{
 			float chanceOfSpawn = RogueMode.ChanceOfSpecialPickup;
 			// Special-chance perk points count half; for example a value of 10 adds 0.05.
-			chanceOfSpawn += RogueMode.RankUp.perks[(int)CRogueRankUp.ePerk.CHANCE_SPECIAL].val / 200.0f;
+			chanceOfSpawn += RogueMode.RankUp.perks[(int)CRogueRankUp.ePerkType.PICKUPS_AMOUNT].val / 200.0f;
 			
 			return (Random.value < chanceOfSpawn);
 		}
@@ -3036,8 +3036,8 @@ public class CGame : MonoBehaviour
 	{
 		if ((column > 0) &&
 			(RogueMode.currentRogueRoom.tiles[column-1, row].type == "editorBlank") &&
-			(RogueMode.currentRogueRoom.tiles[column-1, row].pickupType == CRogueRoom.ePickupType.NONE) &&
-			(RogueMode.currentRogueRoom.tiles[column-1, row].breakableType == CRogueRoom.eBreakableType.NONE))
+			(RogueMode.currentRogueRoom.tiles[column-1, row].pickupType == CPickup.ePickupType.NONE) &&
+			(RogueMode.currentRogueRoom.tiles[column-1, row].breakableType == CBreakable.eBreakableType.NONE))
 		{
 			// The check looks at the tile being spawned from, not the neighbour; no pickup spawns
 			// next to the centre teleport of an exit room, nor within 1.5 units of the player.
@@ -3056,8 +3056,8 @@ public class CGame : MonoBehaviour
 	{
 		if ((column < 4) &&
 			(RogueMode.currentRogueRoom.tiles[column+1, row].type == "editorBlank") &&
-			(RogueMode.currentRogueRoom.tiles[column+1, row].pickupType == CRogueRoom.ePickupType.NONE) &&
-			(RogueMode.currentRogueRoom.tiles[column+1, row].breakableType == CRogueRoom.eBreakableType.NONE))
+			(RogueMode.currentRogueRoom.tiles[column+1, row].pickupType == CPickup.ePickupType.NONE) &&
+			(RogueMode.currentRogueRoom.tiles[column+1, row].breakableType == CBreakable.eBreakableType.NONE))
 		{
 			if (tileIsTeleport(column, row) || (Vector3.Distance(tiles[column+1, row], player.gameObject.transform.position) < 1.5f))
 			{
@@ -3074,8 +3074,8 @@ public class CGame : MonoBehaviour
 	{
 		if ((row > 0) &&
 			(RogueMode.currentRogueRoom.tiles[column, row-1].type == "editorBlank") &&
-			(RogueMode.currentRogueRoom.tiles[column, row-1].pickupType == CRogueRoom.ePickupType.NONE) &&
-			(RogueMode.currentRogueRoom.tiles[column, row-1].breakableType == CRogueRoom.eBreakableType.NONE))
+			(RogueMode.currentRogueRoom.tiles[column, row-1].pickupType == CPickup.ePickupType.NONE) &&
+			(RogueMode.currentRogueRoom.tiles[column, row-1].breakableType == CBreakable.eBreakableType.NONE))
 		{
 			if (tileIsTeleport(column, row) || (Vector3.Distance(tiles[column, row-1], player.gameObject.transform.position) < 1.5f))
 			{
@@ -3092,8 +3092,8 @@ public class CGame : MonoBehaviour
 	{
 		if ((row < 8) &&
 			(RogueMode.currentRogueRoom.tiles[column, row+1].type == "editorBlank") &&
-			(RogueMode.currentRogueRoom.tiles[column, row+1].pickupType == CRogueRoom.ePickupType.NONE) &&
-			(RogueMode.currentRogueRoom.tiles[column, row+1].breakableType == CRogueRoom.eBreakableType.NONE))
+			(RogueMode.currentRogueRoom.tiles[column, row+1].pickupType == CPickup.ePickupType.NONE) &&
+			(RogueMode.currentRogueRoom.tiles[column, row+1].breakableType == CBreakable.eBreakableType.NONE))
 		{
 			if (tileIsTeleport(column, row) || (Vector3.Distance(tiles[column, row+1], player.gameObject.transform.position) < 1.5f))
 			{

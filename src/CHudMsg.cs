@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using System.Xml.Serialization;
-using TinyJSON;
 
 /// <summary>
 /// Floating message. Damage, health and combat messages rise and fade in place. Gold, XP, gem and

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using System.Xml.Serialization;
-using TinyJSON;
 
 /// <summary>
 /// Short pickup popup that shows text and at most one item icon. It rises and fades for one second,

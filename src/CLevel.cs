@@ -6,7 +6,7 @@ public class CLevel : MonoBehaviour {
     public TextAsset levelFile;
 
     /// <summary>
-    /// LOAD loads the level named after this object from its parent; LAYOUT only makes it the
+    /// LOAD loads the level named after this object from its parent; EDIT only makes it the
     /// current room.
     /// </summary>
     void OnMouseDown()
@@ -16,7 +16,7 @@ public class CLevel : MonoBehaviour {
             editor.levelHighlight.position = gameObject.transform.position + (Vector3.forward * 0.1f); 
             editor.Load(gameObject.name, gameObject.transform.parent);
         }
-        else if( editor.EditorMode == CEditor.eEditorMode.LAYOUT)
+        else if( editor.EditorMode == CEditor.eEditorMode.EDIT)
         {
             editor.levelHighlight.position = gameObject.transform.position + (Vector3.forward * 0.1f);
             editor.CurrentRoom = gameObject.name;

@@ -93,7 +93,7 @@ public class CPickup : MonoBehaviour
 						amount = 75;
 
 						// Improve amount by perk
-						float perkMod = player.game.RogueMode.RankUp.perks [(int)CRogueRankUp.ePerkType.GOLD_DROP].val / 100f;
+						float perkMod = player.game.RogueMode.RankUp.perks [(int)CRogueRankUp.ePerkType.PICKUPS_AMOUNT].val / 100f;
 						amount += (int)(amount * perkMod);
 					} else {
 						amount = 250;
@@ -106,7 +106,7 @@ public class CPickup : MonoBehaviour
 						int highVal = 20;
 
 						// Improve amount by perk
-						float perkMod = player.game.RogueMode.RankUp.perks [(int)CRogueRankUp.ePerkType.GOLD_DROP].val / 100f;
+						float perkMod = player.game.RogueMode.RankUp.perks [(int)CRogueRankUp.ePerkType.PICKUPS_AMOUNT].val / 100f;
 						lowVal += (int)(10 * perkMod);
 						highVal += (int)(highVal * perkMod);
 						amount = UnityEngine.Random.Range (lowVal, highVal);
@@ -122,7 +122,7 @@ public class CPickup : MonoBehaviour
 					float chanceRand = player.game.RogueMode.ChanceOfSpecialPickup;
 
 					// Improve chance by perk
-					chanceRand += player.game.RogueMode.RankUp.perks [(int)CRogueRankUp.ePerkType.SPECIAL_PICKUP_CHANCE].val / 300f;
+					chanceRand += player.game.RogueMode.RankUp.perks [(int)CRogueRankUp.ePerkType.PICKUPS_AMOUNT].val / 300f;
 					if (UnityEngine.Random.value < chanceRand) {
 						amount = 3;
 					}

@@ -29,7 +29,7 @@ public class CPlayerWarpDir : MonoBehaviour {
 
     void OnMouseDown()
     {
-        if (editor.EditorMode == CEditor.eEditorMode.LAYOUT || editor.EditorMode == CEditor.eEditorMode.DETAIL)
+        if (editor.EditorMode == CEditor.eEditorMode.EDIT || editor.EditorMode == CEditor.eEditorMode.DETAIL)
         {
             // Toggle first so the tile receives the new state. Only the first set direction flag
             // is written, checked up, down, left, right; with none set only the checkbox changes.

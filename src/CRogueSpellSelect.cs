@@ -101,14 +101,14 @@ public class CRogueSpellSelect : MonoBehaviour {
 			availablePerks.RemoveAt( rando );
 
 			// Then store its antagonist (stand against in place of)
-			if( rankUp.perks[val].type == CRogueRankUp.ePerkType.HEALTH && !availablePerks.Contains( ( int )CRogueRankUp.ePerkType.DODGE ) ) {
-				availablePerks.Add( ( int )CRogueRankUp.ePerkType.DODGE );
-			} else if( rankUp.perks[val].type == CRogueRankUp.ePerkType.COUNTER_CHANCE && !availablePerks.Contains( ( int )CRogueRankUp.ePerkType.MISS_CHANCE ) ) {
-				availablePerks.Add( ( int )CRogueRankUp.ePerkType.MISS_CHANCE );
-			} else if( rankUp.perks[val].type == CRogueRankUp.ePerkType.LEECH_CHANCE && !availablePerks.Contains( ( int )CRogueRankUp.ePerkType.DOUBLE_GEMS ) ) {
-				availablePerks.Add( ( int )CRogueRankUp.ePerkType.DOUBLE_GEMS );
-			} else if( rankUp.perks[val].type == CRogueRankUp.ePerkType.CHAIN_CHANCE && !availablePerks.Contains( ( int )CRogueRankUp.ePerkType.COST_HEALTH ) ) {
-				availablePerks.Add( ( int )CRogueRankUp.ePerkType.COST_HEALTH );
+			if( rankUp.perks[val].type == CRogueRankUp.ePerkType.CRITICAL_CHANCE && !availablePerks.Contains( ( int )CRogueRankUp.ePerkType.CRITICAL_AMOUNT ) ) {
+				availablePerks.Add( ( int )CRogueRankUp.ePerkType.CRITICAL_AMOUNT );
+			} else if( rankUp.perks[val].type == CRogueRankUp.ePerkType.COUNTER_CHANCE && !availablePerks.Contains( ( int )CRogueRankUp.ePerkType.COUNTER_AMOUNT ) ) {
+				availablePerks.Add( ( int )CRogueRankUp.ePerkType.COUNTER_AMOUNT );
+			} else if( rankUp.perks[val].type == CRogueRankUp.ePerkType.LEECH_CHANCE && !availablePerks.Contains( ( int )CRogueRankUp.ePerkType.LEECH_AMOUNT ) ) {
+				availablePerks.Add( ( int )CRogueRankUp.ePerkType.LEECH_AMOUNT );
+			} else if( rankUp.perks[val].type == CRogueRankUp.ePerkType.CHAIN_CHANCE && !availablePerks.Contains( ( int )CRogueRankUp.ePerkType.CHAIN_AMOUNT ) ) {
+				availablePerks.Add( ( int )CRogueRankUp.ePerkType.CHAIN_AMOUNT );
 			}
 
 			// Assign the new perk

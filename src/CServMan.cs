@@ -475,12 +475,12 @@ public class CServMan : MonoBehaviour {
 		{
 			googlePlayPurchaseEnabled = true;
 
-            if( gameSave.AdsOn &&
+            if( gameSave.AdsOn && (
                	SA_Singleton<AndroidInAppPurchaseManager>.instance.inventory.IsProductPurchased( "com.branelia.swipeyrogue.removeads01" ) ||
                		SA_Singleton<AndroidInAppPurchaseManager>.instance.inventory.IsProductPurchased( "com.branelia.swipeyrogue.removeads02" ) ||
                		SA_Singleton<AndroidInAppPurchaseManager>.instance.inventory.IsProductPurchased( "com.branelia.swipeyrogue.removeads03" ) ||
                		SA_Singleton<AndroidInAppPurchaseManager>.instance.inventory.IsProductPurchased( "com.branelia.swipeyrogue.removeads04" ) ||
-               		SA_Singleton<AndroidInAppPurchaseManager>.instance.inventory.IsProductPurchased( "com.branelia.swipeyrogue.removeads05" ) )
+               		SA_Singleton<AndroidInAppPurchaseManager>.instance.inventory.IsProductPurchased( "com.branelia.swipeyrogue.removeads05" ) ) )
             {
                 gameSave.RemoveAds();
                 AndroidMessage.Create( "Restored Purchase", "Remove ads previously purchased, disabling" );

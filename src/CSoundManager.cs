@@ -277,7 +277,7 @@ public class CSoundManager : MonoBehaviour
 
     //=================================================================================
 
-    public int PlaySound(AudioClip clip, bool loop)
+    public int PlaySound(AudioClip clip, bool loop = false)
     {
         int sourceIndex = -1;
 

@@ -1,0 +1,9 @@
+/// <summary>
+/// Screen anchors for ScreenPlacementExtension.
+/// </summary>
+public enum ScreenPosition
+{
+    UpperLeft, UpperMiddle, UpperRight,
+    Left, Middle, Right,
+    LowerLeft, LowerMiddle, LowerRight
+}

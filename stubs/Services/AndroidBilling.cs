@@ -1,0 +1,80 @@
+// Stand-in for the Android native plugin's in-app billing; a plain stand-in, not the store.
+// Answers unpaid: setup succeeds, product details come from Catalogue (empty until a test adds
+// products), purchases fail and mark nothing purchased unless a test sets TestApprovePurchases.
+using System;
+using System.Collections.Generic;
+
+public class BillingResult
+{
+	public const int OK = 0, USER_CANCELED = 1, ITEM_UNAVAILABLE = 4;
+	public int response;
+	public string message;
+	public bool isSuccess { get { return response == OK; } }
+
+	public BillingResult(int response, string message)
+	{
+		this.response = response;
+		this.message = message;
+	}
+}
+
+public class GoogleProductTemplate
+{
+	public string price;
+	public string priceCurrencyCode;
+}
+
+public class AndroidInventory
+{
+	public Dictionary<string, GoogleProductTemplate> products = new Dictionary<string, GoogleProductTemplate>();
+	public HashSet<string> purchased = new HashSet<string>();
+
+	public bool IsProductPurchased(string sku) { return purchased.Contains(sku); }
+
+	public GoogleProductTemplate GetProductDetails(string sku)
+	{
+		GoogleProductTemplate product;
+		products.TryGetValue(sku, out product);
+		return product;
+	}
+}
+
+public class AndroidInAppPurchaseManager
+{
+	public static event Action<BillingResult> ActionBillingSetupFinished;
+	public static event Action<BillingResult> ActionRetrieveProducsFinished;
+	public static event Action<BillingResult> ActionProductPurchased;
+
+	// Test hooks: the store's products by SKU, and whether purchases get paid.
+	public static Dictionary<string, GoogleProductTemplate> Catalogue = new Dictionary<string, GoogleProductTemplate>();
+	public static bool TestApprovePurchases;
+
+	public AndroidInventory inventory = new AndroidInventory();
+
+	public void loadStore()
+	{
+		ActionBillingSetupFinished?.Invoke(new BillingResult(BillingResult.OK, "Billing setup finished"));
+	}
+
+	public void retrieveProducDetails()
+	{
+		foreach (KeyValuePair<string, GoogleProductTemplate> product in Catalogue)
+			inventory.products[product.Key] = product.Value;
+		ActionRetrieveProducsFinished?.Invoke(new BillingResult(BillingResult.OK, "Products retrieved: " + Catalogue.Count));
+	}
+
+	public void purchase(string sku)
+	{
+		BillingResult result;
+		if (!Catalogue.ContainsKey(sku))
+			result = new BillingResult(BillingResult.ITEM_UNAVAILABLE, "Item unavailable: " + sku);
+		else if (!TestApprovePurchases)
+			result = new BillingResult(BillingResult.USER_CANCELED, "Not paid: " + sku);
+		else
+		{
+			inventory.purchased.Add(sku);
+			result = new BillingResult(BillingResult.OK, "Purchased: " + sku);
+		}
+		ActionProductPurchased?.Invoke(result);
+	}
+}

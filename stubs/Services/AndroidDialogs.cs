@@ -1,0 +1,50 @@
+// Stand-in for the Android native plugin's dialogs and share intent; a plain stand-in: no
+// device, so the last message, rate pop-up and share are kept in static fields for tests.
+using System;
+using UnityEngine;
+
+public enum AndroidDialogResult { RATED, REMIND, DECLINED }
+
+public class AndroidMessage
+{
+	public static AndroidMessage Last;
+	public string title, message;
+
+	public static AndroidMessage Create(string title, string message)
+	{
+		return Last = new AndroidMessage { title = title, message = message };
+	}
+}
+
+public class AndroidRateUsPopUp
+{
+	public static AndroidRateUsPopUp Last;
+	public string title, message, url;
+	public event Action<AndroidDialogResult> OnComplete;
+
+	public static AndroidRateUsPopUp Create(string title, string message, string url)
+	{
+		return Last = new AndroidRateUsPopUp { title = title, message = message, url = url };
+	}
+
+	// Test hook: the player presses a button of the pop-up.
+	public void Answer(AndroidDialogResult result)
+	{
+		OnComplete?.Invoke(result);
+	}
+}
+
+public static class AndroidSocialGate
+{
+	// Test hooks: the last share.
+	public static string LastCaption, LastMessage, LastPackage;
+	public static Texture2D LastImage;
+
+	public static void StartShareIntent(string caption, string message, Texture2D image, string package)
+	{
+		LastCaption = caption;
+		LastMessage = message;
+		LastImage = image;
+		LastPackage = package;
+	}
+}
