@@ -6,4 +6,12 @@ using UnityEngine;
 public class triggerEnter : MonoBehaviour
 {
 	public CGame game;
+
+	void OnTriggerEnter(Collider other)
+	{
+		if (game.GameState == CGame.eGameState.ENTERING && other.gameObject.GetComponent<CPlayer>() != null)
+		{
+			game.setState(CGame.eGameState.RUNNING);
+		}
+	}
 }
