@@ -53,7 +53,7 @@ public static class GameScene
 		["pfbTileIceSlick"] = new[] { typeof(CIceSlick) },
 		["pfbTileIceDrop"] = new[] { typeof(CIceDrop) },
 		["pfbTileGadgetSpikes"] = new[] { typeof(CGadgetSpikes) },
-		["pfbTileGadgetSwitch"] = new[] { typeof(CGadgetSwitch) },
+		["pfbTileGadgetSwitch"] = new[] { typeof(CGadgetSwitch), typeof(CPickup) },
 		["pfbPickup*"] = new[] { typeof(CPickup) },
 		["pfbLoot*"] = new[] { typeof(CPickup) },
 		["pfbMazeExit"] = new[] { typeof(CPickup) },
@@ -97,6 +97,13 @@ public static class GameScene
 	{
 		["wallTop"] = 5, ["wallBottom"] = 5, ["wallLeft"] = 9, ["wallRight"] = 9, ["pfbProps"] = 16,
 		["perks"] = (int)CRogueRankUp.ePerkType.NUM_PERKS, ["numbers"] = 10, ["shields"] = 3, ["selected"] = 3, ["hudPerks"] = 18,
+	};
+
+	// Fields a prefab leaves empty: which of axe, arrow or pulse is set picks a projectile's kind.
+	static readonly Dictionary<string, string[]> Unset = new Dictionary<string, string[]>
+	{
+		["pfbAxe"] = new[] { "arrow", "pulse", "ring1", "ring2" }, ["pfbArrow"] = new[] { "axe", "pulse", "ring1", "ring2" },
+		["pfbPulse"] = new[] { "axe", "arrow" }, ["pfbProjectile"] = new[] { "axe", "arrow", "pulse", "ring1", "ring2" },
 	};
 
 	// Placeholders the scene holds inactive until the code shows them.
@@ -193,7 +200,7 @@ public static class GameScene
 	{
 		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 		{
-			if (f.IsDefined(typeof(HideInInspector)) || f.IsInitOnly) continue;
+			if (f.IsDefined(typeof(HideInInspector)) || f.IsInitOnly || (prefab != null && Unset.TryGetValue(prefab, out string[] unset) && unset.Contains(f.Name))) continue;
 			if (f.FieldType.IsEnum && prefab != null)
 			{
 				string[] names = Enum.GetNames(f.FieldType);

@@ -249,25 +249,30 @@ public class CPlayer : MonoBehaviour
 
 	public void bump(CWall wall)
 	{
-		CGame.eGameState state = game.GameState;
-		if (state == CGame.eGameState.RUNNING || state == CGame.eGameState.SLIDING)
+		if (free())
 		{
 			moving = false;
 			turnDir = -1;
 			transform.position = tile;
 			game.SoundManager.PlayBoing();
-			if (state == CGame.eGameState.SLIDING)
+			if (game.GameState == CGame.eGameState.SLIDING)
 			{
 				game.setState(CGame.eGameState.RUNNING);
 			}
 		}
 	}
 
+	// Free: running or sliding, so able to begin an action, stop or warp.
+	private bool free()
+	{
+		return game.GameState == CGame.eGameState.RUNNING || game.GameState == CGame.eGameState.SLIDING;
+	}
+
 	// Stops on the tile centre last passed, facing the target, when free to begin an action; the
 	// first blow or whack comes after its interval.
 	private bool stopAt(Transform _target, float delay)
 	{
-		if (game.GameState != CGame.eGameState.RUNNING && game.GameState != CGame.eGameState.SLIDING)
+		if (free() == false)
 		{
 			return false;
 		}
@@ -322,6 +327,13 @@ public class CPlayer : MonoBehaviour
 	{
 		if (nextAction(blowInterval) == false)
 		{
+			return;
+		}
+		// An enemy killed meanwhile by something else, such as a rocket, ends the fight.
+		if (fightEnemy.health <= 0)
+		{
+			fightEnemy = null;
+			game.setState(CGame.eGameState.RUNNING);
 			return;
 		}
 		CRogueRankUp rankUp = game.RogueMode.RankUp;
@@ -493,29 +505,35 @@ public class CPlayer : MonoBehaviour
 
 			case CPickup.ePickupType.AXE:
 			case CPickup.ePickupType.ROCKETS:
-				// One axe or rocket at each living enemy.
+				// A rocket at each living enemy; one axe at the nearest, as axes break on each other.
 				bool axe = (pickup.pickupType == CPickup.ePickupType.AXE);
+				CEnemy nearest = null;
 				foreach (CEnemy enemy in game.enemies)
 				{
 					if (enemy != null && enemy.health > 0)
 					{
-						GameObject shot = (GameObject)Instantiate(axe ? pfbAxe : pfbRocket, pos, Quaternion.identity);
-						if (axe)
+						if (axe == false)
 						{
-							shot.transform.LookAt(enemy.transform.position);
-							CProjectile projectile = shot.GetComponent<CProjectile>();
-							projectile.Initialize(game);
-							game.projectiles.Add(projectile);
+							GameObject rocket = (GameObject)Instantiate(pfbRocket, pos, Quaternion.identity);
+							rocket.GetComponent<CGadgetRocket>().Initialize(game, enemy.transform.position);
+							game.objects.Add(rocket);
 						}
-						else
+						else if (nearest == null || Vector3.Distance(pos, enemy.transform.position) < Vector3.Distance(pos, nearest.transform.position))
 						{
-							shot.GetComponent<CGadgetRocket>().Initialize(game, enemy.transform.position);
-							game.objects.Add(shot);
+							nearest = enemy;
 						}
 					}
 				}
+				if (nearest != null)
+				{
+					GameObject shot = (GameObject)Instantiate(pfbAxe, pos, Quaternion.identity);
+					shot.transform.LookAt(nearest.transform.position);
+					CProjectile projectile = shot.GetComponent<CProjectile>();
+					projectile.Initialize(game);
+					game.projectiles.Add(projectile);
+				}
 				sound.PlaySound(axe ? sound.soundEventAxeThrow : sound.soundEventRocketLaunch);
-				text = axe ? "Axes!" : "Rockets!";
+				text = axe ? "Axe!" : "Rockets!";
 				break;
 
 			case CPickup.ePickupType.PULSE:
@@ -610,7 +628,7 @@ public class CPlayer : MonoBehaviour
 	private void warp(CPickup from)
 	{
 		// The first touch of the warp just arrived at is the arrival, not a new warp.
-		if (from == warpLanding)
+		if (from == warpLanding || free() == false)
 		{
 			warpLanding = null;
 			return;

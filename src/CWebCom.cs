@@ -22,13 +22,14 @@ public class CWebCom : MonoBehaviour
     private WWW webObj;
     private List<string> ExpiredCodes = new List<string>();
     private string url = "http://www.rewards.example/feed/rewards.xml";
+    public static string FeedUrl;   // when set, the feed is fetched from here instead of url
     private static Dictionary<string, int> qd;
 
     //=====================================================================
 
     IEnumerator Start()
     {
-        webObj = new WWW(url);
+        webObj = new WWW(FeedUrl ?? url);
         yield return webObj;
 
         WebRewards.Clear();

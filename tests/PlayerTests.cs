@@ -79,6 +79,12 @@ public class PlayerTests
 		// Stopped on the tile before the enemy's (z 0) to trade blows.
 		Assert.Equal(CGame.eGameState.FIGHTING, game.GameState);
 		At(game, 0, -4);
+		// A pause holds the fight, and continuing returns to it.
+		game.uiButtonPause();
+		StubEngine.Run(1);
+		Assert.Equal(4, enemy.health);
+		game.uiButtonContinue();
+		Assert.Equal(CGame.eGameState.FIGHTING, game.GameState);
 		StubEngine.Run(1);
 		// An easy enemy has 15% of 30 health: two blows of 3 kill it, after one blow of 1 back.
 		Assert.Equal(0, enemy.health);
@@ -133,6 +139,27 @@ public class PlayerTests
 		Assert.Equal(0, game.player.health);
 		StubEngine.Run(1);
 		Assert.Equal(CGame.eGameState.DEAD, game.GameState);
+	}
+
+	[Fact]
+	public void LeavesTheFirstRogueRoomThroughItsDoorAndNamesIt()
+	{
+		CGame game = GameScene.Build(GameScene.FindRoot(), Path.Combine(Path.GetTempPath(), "playertests-" + Path.GetRandomFileName(), "prefs.txt"));
+		StubEngine.Run(2.5f);
+		InternetReachabilityVerifier.Instance.status = InternetReachabilityVerifier.Status.NetVerified;
+		game.uiButtonRogue();
+		game.RogueMode.uiButtonSpellSelection();
+		game.RogueMode.uiButtonPlay();
+		StubEngine.Run(1.2f);
+		// The first room is a dead end: the player starts on the centre tile running to its door.
+		Assert.Equal(CGame.eGameState.RUNNING, game.GameState);
+		int door = System.Array.IndexOf(new[] { "deadEndUp", "deadEndRight", "deadEndDown", "deadEndLeft" }, game.RogueMode.currentRogueRoom.roomType);
+		for (int i = 0; i < 900 && game.GameState != CGame.eGameState.EXITING; i++)
+		{
+			StubEngine.Frame();
+		}
+		Assert.Equal(CGame.eGameState.EXITING, game.GameState);
+		Assert.Equal(door, game.RogueMode.ExitingDoorIndex);
 	}
 
 	[Fact]

@@ -1,8 +1,10 @@
 // Stand-in for the Android native plugin's in-app billing; a plain stand-in, not the store.
 // Answers unpaid: setup succeeds, product details come from Catalogue (empty until a test adds
 // products), purchases fail and mark nothing purchased unless a test sets TestApprovePurchases.
+// Each answer comes on the next frame, as the device's does.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public class BillingResult
 {
@@ -51,16 +53,25 @@ public class AndroidInAppPurchaseManager
 
 	public AndroidInventory inventory = new AndroidInventory();
 
+	// Test hook: a new scene starts with a fresh store: no listeners, no products, nothing bought, unpaid.
+	public static void Reset()
+	{
+		ActionBillingSetupFinished = ActionRetrieveProducsFinished = ActionProductPurchased = null;
+		Catalogue.Clear();
+		TestApprovePurchases = false;
+		SA_Singleton<AndroidInAppPurchaseManager>.instance = new AndroidInAppPurchaseManager();
+	}
+
 	public void loadStore()
 	{
-		ActionBillingSetupFinished?.Invoke(new BillingResult(BillingResult.OK, "Billing setup finished"));
+		StubEngine.Later(() => ActionBillingSetupFinished?.Invoke(new BillingResult(BillingResult.OK, "Billing setup finished")));
 	}
 
 	public void retrieveProducDetails()
 	{
 		foreach (KeyValuePair<string, GoogleProductTemplate> product in Catalogue)
 			inventory.products[product.Key] = product.Value;
-		ActionRetrieveProducsFinished?.Invoke(new BillingResult(BillingResult.OK, "Products retrieved: " + Catalogue.Count));
+		StubEngine.Later(() => ActionRetrieveProducsFinished?.Invoke(new BillingResult(BillingResult.OK, "Products retrieved: " + Catalogue.Count)));
 	}
 
 	public void purchase(string sku)
@@ -75,6 +86,6 @@ public class AndroidInAppPurchaseManager
 			inventory.purchased.Add(sku);
 			result = new BillingResult(BillingResult.OK, "Purchased: " + sku);
 		}
-		ActionProductPurchased?.Invoke(result);
+		StubEngine.Later(() => ActionProductPurchased?.Invoke(result));
 	}
 }

@@ -40,6 +40,15 @@ public static class AndroidSocialGate
 	public static string LastCaption, LastMessage, LastPackage;
 	public static Texture2D LastImage;
 
+	// Test hook: a new scene starts with no dialog or share shown.
+	public static void Reset()
+	{
+		AndroidMessage.Last = null;
+		AndroidRateUsPopUp.Last = null;
+		LastCaption = LastMessage = LastPackage = null;
+		LastImage = null;
+	}
+
 	public static void StartShareIntent(string caption, string message, Texture2D image, string package)
 	{
 		LastCaption = caption;

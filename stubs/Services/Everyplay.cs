@@ -16,6 +16,16 @@ public static class Everyplay
 	public static Dictionary<string, object> Metadata = new Dictionary<string, object>();
 	static bool supported;
 
+	// Test hook: a new scene starts with no listeners, nothing recorded and recording unsupported.
+	public static void Reset()
+	{
+		ReadyForRecording = null;
+		RecordingStarted = RecordingStopped = null;
+		IsRecording = HasRecording = supported = false;
+		Plays = Shows = 0;
+		Metadata.Clear();
+	}
+
 	// Test hook: the device reports whether it can record, as the service does once it is ready.
 	public static void SetSupported(bool value)
 	{

@@ -15,6 +15,14 @@ public class GooglePlayConnection
 	public static event Action<GooglePlayConnectionResult> ActionConnectionResultReceived;
 	public static GPConnectionState state = GPConnectionState.STATE_DISCONNECTED;
 
+	// Test hook: a new scene starts signed out, with no listeners and no scores or achievements.
+	public static void Reset()
+	{
+		ActionConnectionResultReceived = null;
+		state = GPConnectionState.STATE_DISCONNECTED;
+		SA_Singleton<GooglePlayManager>.instance = new GooglePlayManager();
+	}
+
 	public void connect()
 	{
 		state = GPConnectionState.STATE_CONNECTED;

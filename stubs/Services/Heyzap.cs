@@ -29,6 +29,14 @@ namespace Heyzap
 
 		public HZAdKind(params string[] states) { showStates = states; }
 
+		// Test hook: a new scene starts with no listener, no ad ready and none shown.
+		public void Reset()
+		{
+			listener = null;
+			available.Clear();
+			shown.Clear();
+		}
+
 		public void fetch(string tag) { listener?.Invoke(available.Contains(tag) ? "available" : "fetch_failed", tag); }
 
 		public void show(string tag)

@@ -13,6 +13,7 @@ namespace UnityEngine
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<Object> destroys = new List<Object>();
 		static List<Routine> routines = new List<Routine>();
+		static List<Action> later = new List<Action>();
 		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 		static double now, fixedNow, real;
 		static int frame;
@@ -27,6 +28,7 @@ namespace UnityEngine
 			objects.Clear();
 			destroys.Clear();
 			routines.Clear();
+			later.Clear();
 			touching.Clear();
 			now = fixedNow = real = 0;
 			frame = 0;
@@ -37,9 +39,15 @@ namespace UnityEngine
 			Input.SetTouches();
 		}
 
+		// Runs the action at the start of the next frame, as a plugin's answer comes back from the device.
+		public static void Later(Action action) => later.Add(action);
+
 		public static void Frame()
 		{
 			frame++;
+			List<Action> due = later;
+			later = new List<Action>();
+			due.ForEach(a => a());
 			double dt = FrameTime * Time.timeScale;
 			List<MonoBehaviour> live;
 			do
