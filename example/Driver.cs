@@ -16,11 +16,13 @@ using UnityEngine.UI;
 ///   tap &lt;object name&gt;     OnMouseDown on that object
 ///   wait &lt;seconds&gt;        steps frames for that long
 /// A click or a tap is followed by one frame. Returns the state (in a room, with the player's
-/// position) and the UI texts changed since the last line (copies of one label once), one per line.
+/// position), the UI texts changed since the last line (copies of one label once), one per line, and
+/// the panels and messages (objects named ...Obj) that came up.
 /// </summary>
 public static class Driver
 {
 	static readonly Dictionary<Text, string> shown = new Dictionary<Text, string>();
+	static readonly HashSet<GameObject> up = new HashSet<GameObject>();
 	static MonoBehaviour last;
 
 	public static string Do(string line)
@@ -28,7 +30,11 @@ public static class Driver
 		string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
 		string arg = words.Length > 1 ? words[1].Trim() : null;
 		MonoBehaviour scene = (MonoBehaviour)Find<CGame>() ?? Find<CEditor>();
-		if (scene != last) shown.Clear();
+		if (scene != last)
+		{
+			shown.Clear();
+			up.Clear();
+		}
 		last = scene;
 		switch (words[0])
 		{
@@ -85,6 +91,9 @@ public static class Driver
 				string entry = "  " + text.name.TrimEnd("0123456789".ToCharArray()) + ": " + text.text?.Replace("\n", "\\n") + "\n";
 				if (lines.Add(entry)) s.Append(entry);
 			}
+		foreach (GameObject g in StubEngine.Objects.Where(g => g.name.EndsWith("Obj")))
+			if (!g.activeInHierarchy) up.Remove(g);
+			else if (up.Add(g)) s.Append("  shown: " + g.name + "\n");
 		return s.ToString();
 	}
 }

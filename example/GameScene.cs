@@ -68,6 +68,7 @@ public static class GameScene
 		["triggerEnter"] = new[] { typeof(triggerEnter) },
 		["triggerExit"] = new[] { typeof(triggerExit) },
 		["bgObject"] = new[] { typeof(Image) },
+		["star*FadeObj"] = new[] { typeof(Image) },
 		["summaryContinueObj"] = new[] { typeof(Button) },
 		["exitUI"] = new[] { typeof(SpriteRenderer) },
 		["sprite*"] = new[] { typeof(SpriteRenderer) },
@@ -107,7 +108,7 @@ public static class GameScene
 	};
 
 	// Placeholders the scene holds inactive until the code shows them.
-	static readonly string[] Hidden = { "ui*Obj", "triggerEnter", "triggerExit", "ground", "exitUI", "snowObjs*", "statusXform" };
+	static readonly string[] Hidden = { "ui*Obj", "redeemCode*Obj", "triggerEnter", "triggerExit", "ground", "exitUI", "snowObjs*", "statusXform" };
 
 	static Transform holder;
 	static Dictionary<Type, Component> singles;
@@ -121,6 +122,22 @@ public static class GameScene
 	public static CGame Build(string root, string prefs = null)
 	{
 		StubEngine.Reset();
+		// The services start fresh with each scene: no listeners left from an earlier scene, nothing
+		// shown, bought or submitted.
+		Everyplay.Reset();
+		GooglePlayConnection.Reset();
+		AndroidInAppPurchaseManager.Reset();
+		Heyzap.HZVideoAd.Ads.Reset();
+		Heyzap.HZIncentivizedAd.Ads.Reset();
+		AndroidSocialGate.Reset();
+		InternetReachabilityVerifier.Instance = new InternetReachabilityVerifier();
+		// The store sells what CServMan.RemoveAds buys: the SKU it adds the tier to (the one string
+		// it loads, read from its IL), tiers 1 to 5, at plain prices.
+		byte[] il = typeof(CServMan).GetMethod("RemoveAds").GetMethodBody().GetILAsByteArray();
+		int ldstr = Enumerable.Range(0, il.Length - 4).First(i => il[i] == 0x72 && il[i + 4] == 0x70);	// ldstr, string token
+		string sku = typeof(CServMan).Module.ResolveString(BitConverter.ToInt32(il, ldstr + 1));
+		for (int tier = 1; tier <= 5; tier++)
+			AndroidInAppPurchaseManager.Catalogue[sku + tier] = new GoogleProductTemplate { price = (tier - 1) + ".99", priceCurrencyCode = "USD" };
 		PlayerPrefs.FilePath = prefs ?? Path.Combine(root, "example-prefs", "playerprefs.txt");
 		Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(PlayerPrefs.FilePath)));
 		holder = new GameObject("prefabs").transform;
@@ -155,6 +172,11 @@ public static class GameScene
 		game.gameCamera.transform.position = new Vector3(0, 40, 0);
 		game.gameCamera.transform.rotation = Quaternion.Euler(90, 0, 0);
 		game.gameCamera.orthographicSize = 20;
+		// The map's touch surface, which ScrollMap casts the finger's ray onto; above the room, it
+		// touches nothing there.
+		GameObject surface = New("mapTouchSurface", game.uiMapObj.transform);
+		surface.transform.position = new Vector3(0, 20, 0);
+		surface.AddComponent<Collider>().size = new Vector3(24, 1, 40);
 		scene.SetActive(true);
 		return game;
 	}

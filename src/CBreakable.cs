@@ -238,7 +238,7 @@ public class CBreakable : MonoBehaviour
         if (statusXform != null)
             Destroy(statusXform.gameObject);
 
-        if (game.isRogue)
+        if (game.isRogue && health <= 0)
             game.RogueMode.currentRogueRoom.tiles[column, row].breakableType = CBreakable.eBreakableType.NONE;
 
         Destroy(gameObject);

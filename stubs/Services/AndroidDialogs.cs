@@ -1,5 +1,6 @@
 // Stand-in for the Android native plugin's dialogs and share intent; a plain stand-in: no
-// device, so the last message, rate pop-up and share are kept in static fields for tests.
+// device, so each is printed (Debug.Log) and the last message, rate pop-up and share are kept in
+// static fields for tests.
 using System;
 using UnityEngine;
 
@@ -12,6 +13,7 @@ public class AndroidMessage
 
 	public static AndroidMessage Create(string title, string message)
 	{
+		Debug.Log("[dialog] " + title + ": " + message);
 		return Last = new AndroidMessage { title = title, message = message };
 	}
 }
@@ -24,6 +26,7 @@ public class AndroidRateUsPopUp
 
 	public static AndroidRateUsPopUp Create(string title, string message, string url)
 	{
+		Debug.Log("[rate dialog] " + title + ": " + message);
 		return Last = new AndroidRateUsPopUp { title = title, message = message, url = url };
 	}
 
@@ -51,6 +54,7 @@ public static class AndroidSocialGate
 
 	public static void StartShareIntent(string caption, string message, Texture2D image, string package)
 	{
+		Debug.Log("[share] " + caption + ": " + message);
 		LastCaption = caption;
 		LastMessage = message;
 		LastImage = image;
