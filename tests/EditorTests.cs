@@ -178,14 +178,15 @@ public class EditorTests : IDisposable
 		// objects are copies made by CRogueMode).
 		CRogueMode rogue = game.RogueMode;
 		Transform mazes = (Transform)Private(rogue, "rogueMazeDataObject");
-		Transform rooms = ((Transform[])Private(rogue, "rogueLevelDataObjects"))[0];
 		List<CLevel> mazeLevels = new List<CLevel>(), roomLevels = new List<CLevel>();
 		for (int tier = 0; tier < 5; tier++)
 			for (int i = 1; i <= 5; i++)
 				mazeLevels.Add(mazes.FindChild("maze0" + tier + i).GetComponent<CLevel>());
-		foreach (string type in new[] { "deadEndDown", "hallVert", "deadEndUp" })
-			for (int i = 1; i <= 10; i++)
-				roomLevels.Add(rooms.FindChild(type).FindChild("level" + i.ToString("000")).GetComponent<CLevel>());
+		// A run's rooms come from the area each maze cell rolls among the selected ones: all four ship.
+		foreach (Transform rooms in (Transform[])Private(rogue, "rogueLevelDataObjects"))
+			foreach (string type in new[] { "deadEndDown", "hallVert", "deadEndUp" })
+				for (int i = 1; i <= 10; i++)
+					roomLevels.Add(rooms.FindChild(type).FindChild("level" + i.ToString("000")).GetComponent<CLevel>());
 
 		game.isRogue = true;
 		LoadEach(mazeLevels.ToArray(), () =>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Heyzap;
@@ -122,6 +123,7 @@ public class RogueTests
 		Assert.Equal("Select Start Spell", select.descText[0].text);
 		Assert.True(select.spells[0].selectedObj.activeSelf);
 		CRogueSpell spell = select.spells[1];
+		Assert.Equal(spell.perks[2].GetDesc(), spell.tripleText3[0].text);
 		spell.uiButtonSelectSpell();
 		Assert.True(spell.selectedObj.activeSelf && !select.spells[0].selectedObj.activeSelf);
 
@@ -160,8 +162,8 @@ public class RogueTests
 		CRogueSpellGet get = game.RogueMode.SpellGet;
 		Assert.True(get.payGemsButton.enabled);
 		Assert.False(get.watchAdButton.enabled);
-		string seen = "";
-		for (int spin = 0; spin < 40 && seen.Length < 3; spin++)
+		HashSet<string> seen = new HashSet<string>();
+		for (int spin = 0; spin < 40 && seen.Count < 3; spin++)
 		{
 			int spells = game.RogueMode.SpellSelect.spells.Count, gold = game.gameSave.Gold;
 			get.uiButtonPayGems();
@@ -172,9 +174,9 @@ public class RogueTests
 			Until(() => get.descText[0].text == "Try For Chance of Prize", 6, "lotto back to idle");
 			bool spell = game.RogueMode.SpellSelect.spells.Count == spells + 1, gotGems = game.gameSave.Gems > gems, gotGold = game.gameSave.Gold > gold;
 			Assert.Equal(1, (spell ? 1 : 0) + (gotGems ? 1 : 0) + (gotGold ? 1 : 0));
-			seen += spell && !seen.Contains('s') ? "s" : gotGems && !seen.Contains('g') ? "g" : gotGold && !seen.Contains('o') ? "o" : "";
+			seen.Add(spell ? "spell" : gotGems ? "gems" : "gold");
 		}
-		Assert.Equal(3, seen.Length);
+		Assert.Equal(3, seen.Count);
 		int won = game.RogueMode.SpellSelect.spells.Count;
 		Assert.Equal(won, Rogue(prefs).RogueMode.SpellSelect.spells.Count);
 	}
