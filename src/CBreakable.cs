@@ -230,7 +230,7 @@ public class CBreakable : MonoBehaviour
     }
 
     /// <summary>
-    /// Destroys the status UI and the container and, in rogue mode, clears the breakable from its
+    /// Destroys the status UI and the container and, in rogue mode, clears a broken one from its
     /// tile.
     /// </summary>
     public void Uninitialize()

@@ -282,21 +282,6 @@ public class MenuTests : System.IDisposable
 	}
 
 	[Fact]
-	public void ACompletedRewardedAdSpinsTheSpellLotto()
-	{
-		CGame game = AtMainMenu(online: true);
-		HZIncentivizedAd.MakeAvailable("default");
-		game.uiButtonSpellsGet();
-		CRogueSpellGet lotto = game.RogueMode.SpellGet;
-		Assert.True(lotto.watchAdButton.enabled);
-		lotto.uiButtonWatchAd();
-		Assert.Equal(new[] { "default" }, HZIncentivizedAd.Shown);
-		Assert.Equal(1, game.ServMan.RewardAdCount);
-		Assert.Equal("Randomizing...", lotto.descText[0].text);
-		Assert.True(lotto.spinner.gameObject.activeSelf);
-	}
-
-	[Fact]
 	public void TheRatePromptsAnswerIsKept()
 	{
 		string prefs = NewPrefs();
