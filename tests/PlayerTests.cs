@@ -142,27 +142,6 @@ public class PlayerTests
 	}
 
 	[Fact]
-	public void LeavesTheFirstRogueRoomThroughItsDoorAndNamesIt()
-	{
-		CGame game = GameScene.Build(GameScene.FindRoot(), Path.Combine(Path.GetTempPath(), "playertests-" + Path.GetRandomFileName(), "prefs.txt"));
-		StubEngine.Run(2.5f);
-		InternetReachabilityVerifier.Instance.status = InternetReachabilityVerifier.Status.NetVerified;
-		game.uiButtonRogue();
-		game.RogueMode.uiButtonSpellSelection();
-		game.RogueMode.uiButtonPlay();
-		StubEngine.Run(1.2f);
-		// The first room is a dead end: the player starts on the centre tile running to its door.
-		Assert.Equal(CGame.eGameState.RUNNING, game.GameState);
-		int door = System.Array.IndexOf(new[] { "deadEndUp", "deadEndRight", "deadEndDown", "deadEndLeft" }, game.RogueMode.currentRogueRoom.roomType);
-		for (int i = 0; i < 900 && game.GameState != CGame.eGameState.EXITING; i++)
-		{
-			StubEngine.Frame();
-		}
-		Assert.Equal(CGame.eGameState.EXITING, game.GameState);
-		Assert.Equal(door, game.RogueMode.ExitingDoorIndex);
-	}
-
-	[Fact]
 	public void LeavesThroughTheExitDoor()
 	{
 		CGame game = Enter();

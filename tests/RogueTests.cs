@@ -210,6 +210,8 @@ public class RogueTests
 		CRogueRoom first = Play(game);
 		Assert.Equal("0/200", game.RogueMode.hudXpBarText.text);
 		Until(() => game.GameState == CGame.eGameState.EXITING, 6, "leaves the first room");
+		// The door trigger names the dead end's one door.
+		Assert.Equal(Array.IndexOf(new[] { "deadEndUp", "deadEndRight", "deadEndDown", "deadEndLeft" }, first.roomType), game.RogueMode.ExitingDoorIndex);
 		string left = Contents(game);
 
 		CRogueRoom hall = NextRoom(game, first);

@@ -18,11 +18,11 @@ namespace UnityEngine
 		static double now, fixedNow, real;
 		static int frame;
 		static bool endOfFrame;
-		public static float FrameTime = 1 / 60f;
+		const float FrameTime = 1 / 60f;
 
 		public static IEnumerable<GameObject> Objects => objects;
 
-		// Forgets every object; time to 0, input cleared, no main camera, FrameTime back to 1/60.
+		// Forgets every object; time to 0, input cleared, no main camera.
 		public static void Reset()
 		{
 			objects.Clear();
@@ -32,7 +32,6 @@ namespace UnityEngine
 			touching.Clear();
 			now = fixedNow = real = 0;
 			frame = 0;
-			FrameTime = 1 / 60f;
 			Time.time = Time.deltaTime = 0;
 			Time.fixedDeltaTime = 0.02f;
 			Time.timeScale = 1;
