@@ -24,6 +24,13 @@ public class MenuTests : System.IDisposable
 		CGame game = GameScene.Build(GameScene.FindRoot(), prefs ?? NewPrefs());
 		StubEngine.Run(2.5f);
 		Assert.Equal(CGame.eGameState.MAIN, game.GameState);
+		// The feed comes over real HTTP while frames go by: wait for it in real time.
+		CWebCom web = game.GetComponent<CWebCom>();
+		for (int i = 0; online && web.WebRewards.Count == 0 && i < 500; i++)
+		{
+			System.Threading.Thread.Sleep(10);
+			StubEngine.Frame();
+		}
 		return game;
 	}
 
