@@ -12,7 +12,11 @@ public class MenuTests : System.IDisposable
 	static readonly RewardFeedServer Feed = new RewardFeedServer(File.ReadAllText(Path.Combine(GameScene.FindRoot(), "stubs", "Services", "RewardFeed.xml")));
 
 	// Later scenes (other tests') are offline again.
-	public void Dispose() => CWebCom.FeedUrl = InternetReachabilityVerifier.CheckUrl = null;
+	public void Dispose()
+	{
+		CWebCom.FeedUrl = Offline.FeedUrl;
+		InternetReachabilityVerifier.CheckUrl = null;
+	}
 
 	static string NewPrefs() => Path.Combine(Path.GetTempPath(), "menutests-" + Path.GetRandomFileName(), "prefs.txt");
 
