@@ -165,14 +165,16 @@ public class EditorTests : IDisposable
 	{
 		CGame game = GameScene.Build(root, Path.Combine(root, "prefs.txt"));
 		StubEngine.Frame();
+		// Every room of every area: a missing or unreadable file throws.
 		for (int world = 0; world < 4; world++)
-		{
-			game.CurrentWorld = world;
-			game.CurrentRoom = 1;
-			game.Load();
-			Assert.Single(game.enemies);
-			game.Unload();
-		}
+			for (int room = 1; room <= 50; room++)
+			{
+				game.CurrentWorld = world;
+				game.CurrentRoom = room;
+				game.Load();
+				if (room == 1) Assert.Single(game.enemies);
+				game.Unload();
+			}
 
 		// Every maze name LoadMaze rolls and every room of the types the mazes use are there (the data
 		// objects are copies made by CRogueMode).
