@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -131,13 +130,6 @@ public static class GameScene
 		Heyzap.HZIncentivizedAd.Ads.Reset();
 		AndroidSocialGate.Reset();
 		InternetReachabilityVerifier.Instance = new InternetReachabilityVerifier();
-		// The store sells what CServMan.RemoveAds buys: the SKU it adds the tier to (the one string
-		// it loads, read from its IL), tiers 1 to 5, at plain prices.
-		byte[] il = typeof(CServMan).GetMethod("RemoveAds").GetMethodBody().GetILAsByteArray();
-		int ldstr = Enumerable.Range(0, il.Length - 4).First(i => il[i] == 0x72 && il[i + 4] == 0x70);	// ldstr, string token
-		string sku = typeof(CServMan).Module.ResolveString(BitConverter.ToInt32(il, ldstr + 1));
-		for (int tier = 1; tier <= 5; tier++)
-			AndroidInAppPurchaseManager.Catalogue[sku + tier] = new GoogleProductTemplate { price = (tier - 1) + ".99", priceCurrencyCode = "USD" };
 		PlayerPrefs.FilePath = prefs ?? Path.Combine(root, "example-prefs", "playerprefs.txt");
 		Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(PlayerPrefs.FilePath)));
 		holder = new GameObject("prefabs").transform;
@@ -181,18 +173,16 @@ public static class GameScene
 		return game;
 	}
 
-	/// <summary>The folder holding Assets/Resources/LevelData, upwards from the working directory, the
-	/// program's directory or this source file's folder (the repo root).</summary>
+	/// <summary>The folder holding Assets/Resources/LevelData (the repo root), upwards from the working
+	/// directory or the program's directory.</summary>
 	public static string FindRoot()
 	{
-		foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory, Path.GetDirectoryName(Here()) })
+		foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
 			for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
 				if (Directory.Exists(Path.Combine(d.FullName, "Assets", "Resources", "LevelData")))
 					return d.FullName;
 		throw new DirectoryNotFoundException("no Assets/Resources/LevelData above " + Directory.GetCurrentDirectory());
 	}
-
-	static string Here([CallerFilePath] string path = "") => path;
 
 	// A level data object: a child per subfolder, and per XML file a child with a CLevel holding it.
 	static GameObject Data(string name, string dir, Transform parent)

@@ -33,11 +33,6 @@ public class CTile : MonoBehaviour
     [HideInInspector]
     public bool playerWarpDirRight;
 
-    public CTile()
-    {
-        ResetDetails();
-    }
-
     /// <summary>
     /// Every prop key "false" and every flag cleared, as for a tile the file gives no details.
     /// </summary>

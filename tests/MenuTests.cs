@@ -243,11 +243,10 @@ public class MenuTests : System.IDisposable
 	}
 
 	[Fact]
-	public void TheRemoveAdsScreenShowsStorePricesAndAnUnpaidPurchaseFails()
+	public void AnUnpaidRemoveAdsPurchaseFailsAndKeepsTheAds()
 	{
 		CGame game = AtMainMenu();
 		game.uiButtonIAP();
-		Assert.Equal(("USD 0.99", "USD 4.99"), (game.uiIapPrice01Text.text, game.uiIapPrice05Text.text));
 		game.ServMan.RemoveAds(2);
 		Assert.True(game.uiIapContactingObj.activeSelf);
 		StubEngine.Frame();

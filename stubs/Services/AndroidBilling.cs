@@ -1,6 +1,6 @@
 // Stand-in for the Android native plugin's in-app billing; a plain stand-in, not the store.
-// Answers unpaid: setup succeeds, product details come from Catalogue (empty until a test adds
-// products), purchases fail and mark nothing purchased unless a test sets TestApprovePurchases.
+// Answers unpaid: setup succeeds, no product details come back (the store's list is not the
+// game's), purchases fail and mark nothing purchased unless a test sets TestApprovePurchases.
 // Each answer comes on the next frame, as the device's does.
 using System;
 using System.Collections.Generic;
@@ -8,7 +8,7 @@ using UnityEngine;
 
 public class BillingResult
 {
-	public const int OK = 0, USER_CANCELED = 1, ITEM_UNAVAILABLE = 4;
+	public const int OK = 0, USER_CANCELED = 1;
 	public int response;
 	public string message;
 	public bool isSuccess { get { return response == OK; } }
@@ -28,17 +28,11 @@ public class GoogleProductTemplate
 
 public class AndroidInventory
 {
-	public Dictionary<string, GoogleProductTemplate> products = new Dictionary<string, GoogleProductTemplate>();
 	public HashSet<string> purchased = new HashSet<string>();
 
 	public bool IsProductPurchased(string sku) { return purchased.Contains(sku); }
 
-	public GoogleProductTemplate GetProductDetails(string sku)
-	{
-		GoogleProductTemplate product;
-		products.TryGetValue(sku, out product);
-		return product;
-	}
+	public GoogleProductTemplate GetProductDetails(string sku) { return null; }
 }
 
 public class AndroidInAppPurchaseManager
@@ -47,17 +41,15 @@ public class AndroidInAppPurchaseManager
 	public static event Action<BillingResult> ActionRetrieveProducsFinished;
 	public static event Action<BillingResult> ActionProductPurchased;
 
-	// Test hooks: the store's products by SKU, and whether purchases get paid.
-	public static Dictionary<string, GoogleProductTemplate> Catalogue = new Dictionary<string, GoogleProductTemplate>();
+	// Test hook: whether purchases get paid.
 	public static bool TestApprovePurchases;
 
 	public AndroidInventory inventory = new AndroidInventory();
 
-	// Test hook: a new scene starts with a fresh store: no listeners, no products, nothing bought, unpaid.
+	// Test hook: a new scene starts with a fresh store: no listeners, nothing bought, unpaid.
 	public static void Reset()
 	{
 		ActionBillingSetupFinished = ActionRetrieveProducsFinished = ActionProductPurchased = null;
-		Catalogue.Clear();
 		TestApprovePurchases = false;
 		SA_Singleton<AndroidInAppPurchaseManager>.instance = new AndroidInAppPurchaseManager();
 	}
@@ -69,17 +61,13 @@ public class AndroidInAppPurchaseManager
 
 	public void retrieveProducDetails()
 	{
-		foreach (KeyValuePair<string, GoogleProductTemplate> product in Catalogue)
-			inventory.products[product.Key] = product.Value;
-		StubEngine.Later(() => ActionRetrieveProducsFinished?.Invoke(new BillingResult(BillingResult.OK, "Products retrieved: " + Catalogue.Count)));
+		StubEngine.Later(() => ActionRetrieveProducsFinished?.Invoke(new BillingResult(BillingResult.OK, "Products retrieved: 0")));
 	}
 
 	public void purchase(string sku)
 	{
 		BillingResult result;
-		if (!Catalogue.ContainsKey(sku))
-			result = new BillingResult(BillingResult.ITEM_UNAVAILABLE, "Item unavailable: " + sku);
-		else if (!TestApprovePurchases)
+		if (!TestApprovePurchases)
 			result = new BillingResult(BillingResult.USER_CANCELED, "Not paid: " + sku);
 		else
 		{

@@ -9,25 +9,24 @@ public enum AndroidDialogResult { RATED, REMIND, DECLINED }
 public class AndroidMessage
 {
 	public static AndroidMessage Last;
-	public string title, message;
+	public string title;
 
 	public static AndroidMessage Create(string title, string message)
 	{
 		Debug.Log("[dialog] " + title + ": " + message);
-		return Last = new AndroidMessage { title = title, message = message };
+		return Last = new AndroidMessage { title = title };
 	}
 }
 
 public class AndroidRateUsPopUp
 {
 	public static AndroidRateUsPopUp Last;
-	public string title, message, url;
 	public event Action<AndroidDialogResult> OnComplete;
 
 	public static AndroidRateUsPopUp Create(string title, string message, string url)
 	{
 		Debug.Log("[rate dialog] " + title + ": " + message);
-		return Last = new AndroidRateUsPopUp { title = title, message = message, url = url };
+		return Last = new AndroidRateUsPopUp();
 	}
 
 	// Test hook: the player presses a button of the pop-up.
@@ -40,7 +39,7 @@ public class AndroidRateUsPopUp
 public static class AndroidSocialGate
 {
 	// Test hooks: the last share.
-	public static string LastCaption, LastMessage, LastPackage;
+	public static string LastCaption, LastMessage;
 	public static Texture2D LastImage;
 
 	// Test hook: a new scene starts with no dialog or share shown.
@@ -48,7 +47,7 @@ public static class AndroidSocialGate
 	{
 		AndroidMessage.Last = null;
 		AndroidRateUsPopUp.Last = null;
-		LastCaption = LastMessage = LastPackage = null;
+		LastCaption = LastMessage = null;
 		LastImage = null;
 	}
 
@@ -58,6 +57,5 @@ public static class AndroidSocialGate
 		LastCaption = caption;
 		LastMessage = message;
 		LastImage = image;
-		LastPackage = package;
 	}
 }

@@ -9,14 +9,8 @@ namespace Heyzap
 	public static class HeyzapAds
 	{
 		public const int FLAG_NO_OPTIONS = 0;
-		public static string PublisherId;
-		public static int Options;
 
-		public static void start(string publisherId, int options)
-		{
-			PublisherId = publisherId;
-			Options = options;
-		}
+		public static void start(string publisherId, int options) { }
 	}
 
 	// One kind of ad: its listener, the tags ready to show, and the tags shown so far.

@@ -1,6 +1,6 @@
 // Stand-in for the iOS native plugin's StoreKit billing and native pop-ups; a plain stand-in.
 // The game compiles against these but never subscribes them: nothing is bought, no product
-// loads; showMessage records the last message for tests to read.
+// loads; showMessage shows nothing.
 using System;
 using System.Collections.Generic;
 
@@ -40,12 +40,5 @@ public enum IOSDialogResult { RATED, DECLINED }
 
 public static class IOSNativePopUpManager
 {
-	// Test hooks: the last message shown.
-	public static string LastTitle, LastMessage;
-
-	public static void showMessage(string title, string message)
-	{
-		LastTitle = title;
-		LastMessage = message;
-	}
+	public static void showMessage(string title, string message) { }
 }

@@ -15,7 +15,7 @@ namespace UnityEngine
 		static List<Routine> routines = new List<Routine>();
 		static List<Action> later = new List<Action>();
 		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
-		static double now, fixedNow, real;
+		static double now, fixedNow;
 		static int frame;
 		static bool endOfFrame;
 		const float FrameTime = 1 / 60f;
@@ -30,11 +30,10 @@ namespace UnityEngine
 			routines.Clear();
 			later.Clear();
 			touching.Clear();
-			now = fixedNow = real = 0;
+			now = fixedNow = 0;
 			frame = 0;
 			Time.time = Time.deltaTime = 0;
 			Time.fixedDeltaTime = 0.02f;
-			Time.timeScale = 1;
 			Input.SetTouches();
 		}
 
@@ -47,7 +46,7 @@ namespace UnityEngine
 			List<Action> due = later;
 			later = new List<Action>();
 			due.ForEach(a => a());
-			double dt = FrameTime * Time.timeScale;
+			double dt = FrameTime;
 			List<MonoBehaviour> live;
 			do
 			{
@@ -65,7 +64,6 @@ namespace UnityEngine
 				Triggers();
 			}
 			now += dt;
-			real += FrameTime;
 			Time.time = (float)now;
 			Time.deltaTime = (float)dt;
 			Each("Update");
@@ -81,8 +79,8 @@ namespace UnityEngine
 
 		public static void Run(float seconds)
 		{
-			double end = real + seconds - 1e-6;
-			while (real < end) Frame();
+			double end = now + seconds - 1e-6;
+			while (now < end) Frame();
 		}
 
 		public static void Click(GameObject go) => SendAll(go, "OnMouseDown");
@@ -254,29 +252,22 @@ namespace UnityEngine
 		class Routine
 		{
 			public MonoBehaviour owner;
-			public Stack<IEnumerator> stack = new Stack<IEnumerator>();
+			public IEnumerator routine;
 			public object wait;
 			public int wake;
 		}
 		internal static void StartCoroutine(MonoBehaviour m, IEnumerator e)
 		{
-			Routine r = new Routine { owner = m };
-			r.stack.Push(e);
+			Routine r = new Routine { owner = m, routine = e };
 			if (Step(r)) routines.Add(r);
 		}
 		// Runs to the next yield; false when the routine has ended.
 		static bool Step(Routine r)
 		{
-			while (r.stack.Count > 0)
-			{
-				IEnumerator top = r.stack.Peek();
-				if (!top.MoveNext()) { r.stack.Pop(); continue; }
-				if (top.Current is IEnumerator inner) { r.stack.Push(inner); continue; }
-				r.wait = top.Current;
-				r.wake = frame + (r.wait is WaitForEndOfFrame && !endOfFrame ? 0 : 1);
-				return true;
-			}
-			return false;
+			if (!r.routine.MoveNext()) return false;
+			r.wait = r.routine.Current;
+			r.wake = frame + (r.wait is WaitForEndOfFrame && !endOfFrame ? 0 : 1);
+			return true;
 		}
 		static void Resume(bool atEndOfFrame)
 		{
@@ -335,7 +326,7 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float time, deltaTime, fixedDeltaTime = 0.02f, timeScale = 1;
+		public static float time, deltaTime, fixedDeltaTime = 0.02f;
 	}
 
 	// A box of `size` (scaled by the object's scale) around the object's position.
