@@ -15,6 +15,7 @@ using UnityEngine.UI;
 ///   swipe up|down|left|right   a touch from the screen centre, 400 pixels that way over 5 frames
 ///   tap &lt;object name&gt;     OnMouseDown on that object
 ///   wait &lt;seconds&gt;        steps frames for that long
+///   answer RATED|REMIND|DECLINED   presses that button of the open rate dialog
 /// A click or a tap is followed by one frame. Returns the state (in a room, with the player's
 /// position), the UI texts changed since the last line (copies of one label once), one per line, and
 /// the panels and messages (objects named ...Obj) that came up.
@@ -43,6 +44,10 @@ public static class Driver
 				break;
 			case "tap":
 				StubEngine.Click(StubEngine.Find(arg) ?? throw new ArgumentException("no object " + arg));
+				StubEngine.Frame();
+				break;
+			case "answer":
+				(AndroidRateUsPopUp.Last ?? throw new InvalidOperationException("no rate dialog open")).Answer(Enum.Parse<AndroidDialogResult>(arg, true));
 				StubEngine.Frame();
 				break;
 			case "swipe":

@@ -197,7 +197,6 @@ public class MenuTests : System.IDisposable
 	public void LeavingARoomTalliesItsSummarySavesItAndSubmitsAndRecordsIt()
 	{
 		CGame game = AtMainMenu(online: true);
-		Everyplay.SetSupported(true);
 		ToMap(game);
 		PlayRoom1(game, 120);
 
@@ -231,7 +230,6 @@ public class MenuTests : System.IDisposable
 	public void EveryThirdRoomSummaryShowsAnAdWhileAdsAreOn()
 	{
 		CGame game = AtMainMenu(online: true);
-		HZVideoAd.MakeAvailable("default");
 		ToMap(game);
 		for (int run = 1; run <= 3; run++)
 		{

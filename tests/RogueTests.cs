@@ -157,11 +157,14 @@ public class RogueTests
 		string prefs = NewPrefs();
 		CGame game = Rogue(prefs);
 		game.gameSave.Gems = 200;
+		// The ad network has no rewarded ad: the lotto takes gems.
+		HZIncentivizedAd.Ads.available.Clear();
 		game.RogueMode.uiButtonSpellSelection();
 		game.uiButtonSpellsGet();
 		CRogueSpellGet get = game.RogueMode.SpellGet;
 		Assert.True(get.payGemsButton.enabled);
 		Assert.False(get.watchAdButton.enabled);
+		Assert.Equal("No Access", get.watchAdLockedText[0].text);
 		HashSet<string> seen = new HashSet<string>();
 		for (int spin = 0; spin < 40 && seen.Count < 3; spin++)
 		{
@@ -185,7 +188,6 @@ public class RogueTests
 	public void ACompletedRewardedAdSpinsTheLotto()
 	{
 		CGame game = Rogue();
-		HZIncentivizedAd.MakeAvailable("default");
 		game.RogueMode.uiButtonSpellSelection();
 		game.uiButtonSpellsGet();
 		CRogueSpellGet get = game.RogueMode.SpellGet;
@@ -198,9 +200,8 @@ public class RogueTests
 		get.uiButtonSelectShield(1);
 		Until(() => get.descText[0].text == "Try For Chance of Prize", 6, "lotto back to idle");
 		Assert.True(game.RogueMode.SpellSelect.spells.Count == 1 || game.gameSave.Gems > 0 || game.gameSave.Gold > 0);
-		// The ad was used up: no other one is ready.
-		Assert.False(get.watchAdButton.enabled);
-		Assert.Equal("No Access", get.watchAdLockedText[0].text);
+		// The ad was used up and the game fetched the next one.
+		Assert.True(get.watchAdButton.enabled);
 	}
 
 	[Fact]

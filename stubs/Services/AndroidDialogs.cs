@@ -1,6 +1,6 @@
 // Stand-in for the Android native plugin's dialogs and share intent; a plain stand-in: no
-// device, so each is printed (Debug.Log) and the last message, rate pop-up and share are kept in
-// static fields for tests.
+// device, so each is printed (Debug.Log) and the last message, the open rate pop-up (until one of
+// its buttons is pressed: Answer) and the last share are kept in static fields.
 using System;
 using UnityEngine;
 
@@ -29,9 +29,10 @@ public class AndroidRateUsPopUp
 		return Last = new AndroidRateUsPopUp();
 	}
 
-	// Test hook: the player presses a button of the pop-up.
+	// The player presses a button of the pop-up, which closes it.
 	public void Answer(AndroidDialogResult result)
 	{
+		if (Last == this) Last = null;
 		OnComplete?.Invoke(result);
 	}
 }

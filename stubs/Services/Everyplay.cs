@@ -1,12 +1,19 @@
 // Stand-in for the Everyplay screen-recording service; a plain stand-in, not the service.
-// This machine records nothing: unsupported until a test calls SetSupported(true). Unsupported,
-// StartRecording and StopRecording do nothing and raise no events.
+// It acts as a device that records: a listener of ReadyForRecording hears on the next frame that
+// recording is supported, the service records between StartRecording and StopRecording (printed;
+// nothing is captured), and plays or shows the last recording. A test may make it unsupported.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public static class Everyplay
 {
-	public static event Action<bool> ReadyForRecording;
+	// The service reports whether it can record once it is ready, after the listener subscribes.
+	public static event Action<bool> ReadyForRecording
+	{
+		add { StubEngine.Later(() => value(Supported)); }
+		remove { }
+	}
 	public static event Action RecordingStarted;
 	public static event Action RecordingStopped;
 
@@ -14,38 +21,41 @@ public static class Everyplay
 	public static bool HasRecording;
 	public static int Plays, Shows;
 	public static Dictionary<string, object> Metadata = new Dictionary<string, object>();
-	static bool supported;
+	// Test hook: false makes this a device that can't record (set after the scene is built, before
+	// its first frame).
+	public static bool Supported;
 
-	// Test hook: a new scene starts with no listeners, nothing recorded and recording unsupported.
+	// Test hook: a new scene starts with no listeners, nothing recorded and recording supported.
 	public static void Reset()
 	{
-		ReadyForRecording = null;
 		RecordingStarted = RecordingStopped = null;
-		IsRecording = HasRecording = supported = false;
+		IsRecording = HasRecording = false;
+		Supported = true;
 		Plays = Shows = 0;
 		Metadata.Clear();
 	}
 
-	// Test hook: the device reports whether it can record, as the service does once it is ready.
-	public static void SetSupported(bool value)
-	{
-		supported = value;
-		ReadyForRecording?.Invoke(value);
-	}
-
-	public static bool IsSupported() { return supported; }
-	public static bool IsRecordingSupported() { return supported; }
+	public static bool IsSupported() { return Supported; }
+	public static bool IsRecordingSupported() { return Supported; }
 	public static void SetMetadata(string key, object value) { Metadata[key] = value; }
-	public static void Show() { Shows++; }
+
+	public static void Show()
+	{
+		Debug.Log("[recording] replays shown");
+		Shows++;
+	}
 
 	public static void PlayLastRecording()
 	{
-		if (HasRecording) Plays++;
+		if (!HasRecording) return;
+		Debug.Log("[recording] last recording played");
+		Plays++;
 	}
 
 	public static void StartRecording()
 	{
-		if (!supported || IsRecording) return;
+		if (!Supported || IsRecording) return;
+		Debug.Log("[recording] started");
 		IsRecording = true;
 		Metadata.Clear();
 		RecordingStarted?.Invoke();
@@ -54,6 +64,7 @@ public static class Everyplay
 	public static void StopRecording()
 	{
 		if (!IsRecording) return;
+		Debug.Log("[recording] stopped");
 		IsRecording = false;
 		HasRecording = true;
 		RecordingStopped?.Invoke();

@@ -1,8 +1,10 @@
 // Stand-in for the Heyzap ads SDK (video and incentivized ads); a plain stand-in, not the SDK.
-// No ad server here: no ad is available unless a test calls MakeAvailable(tag). Showing an
-// available ad uses it up and gives the listener the states a real showing gives.
+// It acts as a network that has ads: a fetch makes the tag's ad available on the next frame (the
+// listener hears "available"), showing it gives the listener the states a real showing gives and
+// uses it up. A test may take every ad away (Ads.available.Clear()) to reach the no-ad branches.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Heyzap
 {
@@ -19,9 +21,14 @@ namespace Heyzap
 		public Action<string, string> listener;
 		public HashSet<string> available = new HashSet<string>();
 		public List<string> shown = new List<string>();
+		string name;
 		string[] showStates;
 
-		public HZAdKind(params string[] states) { showStates = states; }
+		public HZAdKind(string name, params string[] states)
+		{
+			this.name = name;
+			showStates = states;
+		}
 
 		// Test hook: a new scene starts with no listener, no ad ready and none shown.
 		public void Reset()
@@ -31,7 +38,14 @@ namespace Heyzap
 			shown.Clear();
 		}
 
-		public void fetch(string tag) { listener?.Invoke(available.Contains(tag) ? "available" : "fetch_failed", tag); }
+		public void fetch(string tag)
+		{
+			StubEngine.Later(() =>
+			{
+				available.Add(tag);
+				listener?.Invoke("available", tag);
+			});
+		}
 
 		public void show(string tag)
 		{
@@ -40,6 +54,7 @@ namespace Heyzap
 				listener?.Invoke("failed", tag);
 				return;
 			}
+			Debug.Log("[ad] " + name + " shown: " + tag);
 			shown.Add(tag);
 			foreach (string state in showStates) listener?.Invoke(state, tag);
 		}
@@ -47,27 +62,23 @@ namespace Heyzap
 
 	public static class HZVideoAd
 	{
-		public static HZAdKind Ads = new HZAdKind("show", "audio_starting", "audio_finished", "hide");
+		public static HZAdKind Ads = new HZAdKind("video ad", "show", "audio_starting", "audio_finished", "hide");
 
 		public static void setDisplayListener(Action<string, string> listener) { Ads.listener = listener; }
 		public static void fetch(string tag) { Ads.fetch(tag); }
 		public static bool isAvailable(string tag) { return Ads.available.Contains(tag); }
 		public static void show(string tag) { Ads.show(tag); }
-		// Test hooks: make an ad ready to show; the tags shown, in order.
-		public static void MakeAvailable(string tag) { Ads.available.Add(tag); }
+		// Test hook: the tags shown, in order.
 		public static List<string> Shown { get { return Ads.shown; } }
 	}
 
 	public static class HZIncentivizedAd
 	{
-		public static HZAdKind Ads = new HZAdKind("show", "audio_starting", "audio_finished", "hide", "incentivized_result_complete");
+		public static HZAdKind Ads = new HZAdKind("rewarded ad", "show", "audio_starting", "audio_finished", "hide", "incentivized_result_complete");
 
 		public static void setDisplayListener(Action<string, string> listener) { Ads.listener = listener; }
 		public static void fetch(string tag) { Ads.fetch(tag); }
 		public static bool isAvailable(string tag) { return Ads.available.Contains(tag); }
 		public static void show(string tag) { Ads.show(tag); }
-		// Test hooks: make an ad ready to show; the tags shown, in order.
-		public static void MakeAvailable(string tag) { Ads.available.Add(tag); }
-		public static List<string> Shown { get { return Ads.shown; } }
 	}
 }
