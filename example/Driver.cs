@@ -13,7 +13,7 @@ using UnityEngine.UI;
 ///   &lt;handler&gt; [arg]      a button click: that public method of CGame (or of a member path such
 ///                         as RogueMode.uiButtonPlay), the argument converted to its parameter type
 ///   swipe up|down|left|right   a touch from the screen centre, 400 pixels that way over 5 frames
-///   tap &lt;object name&gt;     OnMouseDown on that object
+///   tap &lt;object name&gt;     OnMouseDown on that object as shown (see Shown); or "parent/name"
 ///   wait &lt;seconds&gt;        steps frames for that long
 /// A click or a tap is followed by one frame. Returns the state (in a room, with the player's
 /// position), the UI texts changed since the last line (copies of one label once), one per line, and
@@ -42,7 +42,7 @@ public static class Driver
 				StubEngine.Run(float.Parse(arg, CultureInfo.InvariantCulture));
 				break;
 			case "tap":
-				StubEngine.Click(StubEngine.Find(arg) ?? throw new ArgumentException("no object " + arg));
+				StubEngine.Click(Shown(arg) ?? throw new ArgumentException("no shown object " + arg));
 				StubEngine.Frame();
 				break;
 			case "swipe":
@@ -76,6 +76,11 @@ public static class Driver
 	}
 
 	static T Find<T>() where T : Component => StubEngine.Objects.Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
+
+	// An object active in the hierarchy named so, or "parent/name"; of several, the one built last, which
+	// lies over the others (the rogue level lists over the puzzle list).
+	static GameObject Shown(string name) => StubEngine.Objects.LastOrDefault(g => g.activeInHierarchy && (g.name == name
+		|| g.transform.parent != null && g.transform.parent.name + "/" + g.name == name));
 
 	static string Report(MonoBehaviour scene)
 	{

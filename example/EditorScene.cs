@@ -8,7 +8,7 @@ using UnityEngine;
 /// sprites, detail checkboxes, brush, mode, world and game mode buttons and the level lists. Every
 /// clickable is named for `tap`: "tile 2 4", "brush editorBlock", "mode SAVE", "check detailProp01",
 /// "check rogueEntrance", "world 4", "gamemode ROGUE", and the level buttons by room ("level001",
-/// "maze001"; a rogue room's folder is its parent).
+/// "maze001"; a rogue room's folder is its parent), the door slots by wall ("wall top 2").
 /// </summary>
 public static class EditorScene
 {
@@ -50,10 +50,10 @@ public static class EditorScene
 			}
 			typeof(CEditor).GetField("column" + c).SetValue(editor, column);
 		}
-		editor.wallTop = Wall("top", 5, editor.editorBlank);
-		editor.wallBottom = Wall("bottom", 5, editor.editorBlank);
-		editor.wallLeft = Wall("left", 9, editor.editorBlank);
-		editor.wallRight = Wall("right", 9, editor.editorBlank);
+		editor.wallTop = Wall("top", 5, editor);
+		editor.wallBottom = Wall("bottom", 5, editor);
+		editor.wallLeft = Wall("left", 9, editor);
+		editor.wallRight = Wall("right", 9, editor);
 
 		Sprite on = new Sprite("checkOn"), off = new Sprite("checkOff");
 		editor.props = new CProp[16];
@@ -151,13 +151,15 @@ public static class EditorScene
 		return go.AddComponent<T>();
 	}
 
-	static SpriteRenderer[] Wall(string side, int length, Sprite blank)
+	// A door slot clicks as a grid tile does: painted with the entrance or exit brush, it is that door.
+	static SpriteRenderer[] Wall(string side, int length, CEditor editor)
 	{
 		SpriteRenderer[] wall = new SpriteRenderer[length];
 		for (int i = 0; i < length; i++)
 		{
-			wall[i] = Make<SpriteRenderer>("wall " + side + " " + i, null);
-			wall[i].sprite = blank;
+			CTile slot = Make<CTile>("wall " + side + " " + i, editor.editorBlank);
+			slot.editor = editor;
+			wall[i] = slot.GetComponent<SpriteRenderer>();
 		}
 		return wall;
 	}

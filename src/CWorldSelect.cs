@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// World button of the editor: in LOAD mode loads that world's first room, in the game mode the
-/// editor is set to. Index 4 is the rogue mazes.
+/// editor is set to. Index 4 is the rogue mazes: in puzzle mode it does nothing.
 /// </summary>
 public class CWorldSelect : MonoBehaviour
 {
@@ -12,7 +12,7 @@ public class CWorldSelect : MonoBehaviour
 
     void OnMouseDown()
     {
-        if (editor.EditorMode == CEditor.eEditorMode.LOAD)
+        if (editor.EditorMode == CEditor.eEditorMode.LOAD && (worldIndex < 4 || editor.EditorGameMode == CEditor.eEditorGameMode.ROGUE))
         {
             if (editor.EditorGameMode == CEditor.eEditorGameMode.PUZZLE)
             {

@@ -52,13 +52,14 @@ public class EditorTests : IDisposable
 		Assert.Equal("editorGem", Shown("tile 2 6"));
 		Assert.Equal("editorBlank", Shown("tile 0 0"));
 		Assert.Same(Tile(2, 4), editor.CurrentTile);
+		Tap("world 4"); // the mazes: nothing in puzzle mode
 
 		// Rogue mode opens world 0's hallVert room; a level button loads the room of its folder.
 		Tap("gamemode ROGUE");
 		Assert.Equal("editorEntrance", Shown("wall top 2"));
 		Assert.Equal("editorExit", Shown("wall bottom 2"));
 		Assert.Equal("editorLava", Shown("tile 0 8"));
-		StubEngine.Click(StubEngine.Find("rogue world 0").transform.FindChild("deadEndUp").FindChild("level003").gameObject);
+		Driver.Do("tap deadEndUp/level003");
 		Assert.Equal("editorEntrance", Shown("wall top 2"));
 		Assert.Equal("editorBlank", Shown("wall bottom 2"));
 		Assert.Equal("editorEnemyEasy", Shown("tile 3 6"));
@@ -114,8 +115,14 @@ public class EditorTests : IDisposable
 		Tap("tile 4 8");
 		Tap("check detailPropTop");
 		Tap("check randomSpawn");
+		Tap("brush editorBlank");
+		Tap("wall top 2");
+		Tap("brush editorExit");
+		Tap("wall right 3");
 		Tap("mode SAVE");
-		Assert.Contains("editorPit", File.ReadAllText(Path.Combine(root, "Assets/Resources/LevelData/World0/level001.xml")));
+		string saved = File.ReadAllText(Path.Combine(root, "Assets/Resources/LevelData/World0/level001.xml"));
+		Assert.Contains("editorPit", saved);
+		Assert.Contains("<level><entrance wall=\"bottom\" index=\"2\" /><exit wall=\"right\" index=\"3\" /><column>", saved);
 		StubEngine.Run(1.2f);
 		Assert.Equal(CEditor.eEditorMode.EDIT, editor.EditorMode);
 
@@ -124,7 +131,8 @@ public class EditorTests : IDisposable
 		Assert.Equal("editorPit", Shown("tile 4 8"));
 		Assert.Equal("editorEnemyEasy", Shown("tile 1 2"));
 		Assert.Equal("editorEntrance", Shown("wall bottom 2"));
-		Assert.Equal("editorExit", Shown("wall top 2"));
+		Assert.Equal("editorExit", Shown("wall right 3"));
+		Assert.Equal("editorBlank", Shown("wall top 2"));
 		Assert.Equal("true", Tile(4, 8).props["detailPropTop"]);
 		Assert.True(Tile(4, 8).allowRandomSpawn);
 		Assert.Equal("false", Tile(4, 7).props["detailPropTop"]);
