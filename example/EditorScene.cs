@@ -159,6 +159,7 @@ public static class EditorScene
 		{
 			CTile slot = Make<CTile>("wall " + side + " " + i, editor.editorBlank);
 			slot.editor = editor;
+			slot.ResetDetails();
 			wall[i] = slot.GetComponent<SpriteRenderer>();
 		}
 		return wall;
