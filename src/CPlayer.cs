@@ -67,6 +67,7 @@ public class CPlayer : MonoBehaviour
 	private float actionTime;
 	private float coldTime;
 	private float hazardTime = -1;
+	private Vector3 hazardTile;
 	private int slicks;
 	private Transform target;
 	private CEnemy fightEnemy;
@@ -268,8 +269,10 @@ public class CPlayer : MonoBehaviour
 		return game.GameState == CGame.eGameState.RUNNING || game.GameState == CGame.eGameState.SLIDING;
 	}
 
-	// Stops on the tile centre last passed, facing the target, when free to begin an action; the
-	// first blow or whack comes after its interval.
+	// Stops where it is, facing the target, when free to begin an action; the first blow or whack
+	// comes after its interval. It stays off the tile centre last passed: the target can be touched
+	// only after that tile is left, and going back onto it would set off its hazard, pit or cracked
+	// ice again.
 	private bool stopAt(Transform _target, float delay)
 	{
 		if (free() == false)
@@ -279,18 +282,25 @@ public class CPlayer : MonoBehaviour
 		target = _target;
 		actionTime = delay;
 		turnDir = -1;
-		transform.position = tile;
-		transform.rotation = Quaternion.Euler(0, cardinal(target.position - tile) * 90, 0);
+		transform.rotation = Quaternion.Euler(0, cardinal(target.position - transform.position) * 90, 0);
 		return true;
 	}
 
-	// A swipe toward the target is dropped; any other direction leaves it.
+	// A swipe toward the target is dropped; any other direction leaves it. A turn across is taken
+	// on a tile centre: the player, stopped short of the target's tile, heads back to the centre it
+	// last passed and turns there.
 	private bool flee()
 	{
-		if (turnDir == cardinal(target.position - transform.position))
+		int toTarget = cardinal(target.position - transform.position);
+		if (turnDir == toTarget)
 		{
 			turnDir = -1;
 			return false;
+		}
+		if (turnDir % 2 != toTarget % 2)
+		{
+			transform.rotation = Quaternion.Euler(0, (toTarget + 2) % 4 * 90, 0);
+			moving = true;
 		}
 		return true;
 	}
@@ -474,7 +484,9 @@ public class CPlayer : MonoBehaviour
 			case CPickup.ePickupType.RUBIES:
 				if (game.isRogue)
 				{
+					// Gold scores as it is taken, the summary's gold row.
 					game.RogueMode.GetGold(pickup.amount);
+					game.RogueMode.GetScore(pickup.amount * game.RogueMode.scoreGoldMultiplier, pos);
 					game.createUiHudMsg(CHudMsg.eUiHudMsgType.GOLD, text, pos, pickup.amount);
 				}
 				else
@@ -719,13 +731,18 @@ public class CPlayer : MonoBehaviour
 
 	public void enterHazard()
 	{
-		// Called every physics step while inside: a contact already touched on the step before goes
-		// on, so only its first step hurts.
-		if (Time.time - hazardTime > Time.fixedDeltaTime * 1.5f)
+		// Lava calls on entry; spikes and icicles every physics step while the player is inside and
+		// they can hurt. A call on the step after one on the same tile (the one nearest the player)
+		// goes on with that contact, so only a contact's first step hurts; as each hazard fills its
+		// own tile, a call on another tile is another hazard's first contact.
+		Vector3 pos = transform.position;
+		Vector3 onTile = new Vector3((float)System.Math.Round(pos.x / tileSize) * tileSize, 0, (float)System.Math.Round(pos.z / tileSize) * tileSize);
+		if (Time.time - hazardTime > Time.fixedDeltaTime * 1.5f || onTile.x != hazardTile.x || onTile.z != hazardTile.z)
 		{
 			hurt(hazardDamage, "Caught\nby a Trap");
 		}
 		hazardTime = Time.time;
+		hazardTile = onTile;
 	}
 
 	public void enterProjectile()

@@ -2022,8 +2022,8 @@ public class CRogueMode : MonoBehaviour
 
     public void GetGold(int amount)
     {
-        // Gold goes into the save total and into this run's count, which the summary scores at 10
-        // points each.
+        // Gold goes into the save total and into this run's count, which the summary shows at 10
+        // points each; the pickup (CPlayer) adds those points to the score.
         gameSave.Gold                                               += amount;
         goldCollected                                               += amount;
         hudGoldText1.text                                           = gameSave.Gold == 0 ? "0" : gameSave.Gold.ToString("#,#");

@@ -76,9 +76,9 @@ public class PlayerTests
 		CGame game = Enter();
 		CEnemy enemy = game.CreateEnemy(game.pfbEnemyEasy, game.tiles[2, 4], false).GetComponent<CEnemy>();
 		StubEngine.Run(2.3f);
-		// Stopped on the tile before the enemy's (z 0) to trade blows.
+		// Stopped where it touched the enemy (z 0), half a tile short of it, to trade blows.
 		Assert.Equal(CGame.eGameState.FIGHTING, game.GameState);
-		At(game, 0, -4);
+		Assert.InRange(game.player.transform.position.z, -2, -1.8f);
 		// A pause holds the fight, and continuing returns to it.
 		game.uiButtonPause();
 		StubEngine.Run(1);
@@ -125,6 +125,48 @@ public class PlayerTests
 		// 80 to 140 coins, or now and then 250.
 		Assert.True(game.player.coins >= 80 && game.player.coins <= 250);
 		Assert.True(coinsObj == null);
+	}
+
+	[Fact]
+	public void EachHazardInARowHurtsOnItsFirstContact()
+	{
+		CGame game = Enter();
+		// Spikes on z -4, up from a second on (and hurting on every step while the player is on
+		// them), then lava on z 0.
+		game.CreateGadgetSpikes(game.tiles[2, 5], false, false);
+		game.CreateLava(game.tiles[2, 4], false);
+		StubEngine.Run(2);
+		Assert.Equal(20, game.player.health);
+		StubEngine.Run(1);
+		Assert.True(game.player.transform.position.z > 2);
+		Assert.Equal(10, game.player.health);
+		Assert.Equal(CGame.eGameState.RUNNING, game.GameState);
+	}
+
+	[Fact]
+	public void StopsOffTheLavaOrCrackedIceItHasLeft()
+	{
+		CGame game = Enter();
+		// Lava then a health chest, cracked ice then an enemy.
+		game.CreateLava(game.tiles[2, 5], false);
+		game.CreateHealthChest(game.tiles[2, 4]);
+		game.CreateIceCracked(game.tiles[2, 3], false, false);
+		CEnemy enemy = game.CreateEnemy(game.pfbEnemyEasy, game.tiles[2, 2], false).GetComponent<CEnemy>();
+		StubEngine.Run(2.3f);
+		// Opening the chest off the lava, hurt by it once.
+		Assert.Equal(20, game.player.health);
+		Assert.Equal(CGame.eGameState.OPENING, game.GameState);
+		Assert.InRange(game.player.transform.position.z, -2, -1.8f);
+		// The chest's health pickup, then a fight off the ice that broke behind the player.
+		StubEngine.Run(1.3f);
+		Assert.Equal(CGame.eGameState.FIGHTING, game.GameState);
+		Assert.Equal(30, game.player.health);
+		Assert.InRange(game.player.transform.position.z, 6, 6.2f);
+		Assert.Contains(game.objects, o => o != null && o.GetComponent<CIcePit>() != null);
+		StubEngine.Run(1);
+		Assert.Equal(0, enemy.health);
+		Assert.Equal(29, game.player.health);
+		Assert.Equal(CGame.eGameState.RUNNING, game.GameState);
 	}
 
 	[Fact]

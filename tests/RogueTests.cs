@@ -65,11 +65,26 @@ public class RogueTests
 		.Concat(game.objects.Where(o => o != null && o.GetComponent<CBreakable>() != null).Select(o => "crate" + o.GetComponent<CBreakable>().column + "," + o.GetComponent<CBreakable>().row))
 		.OrderBy(s => s));
 
-	// Dies in a pit two tiles ahead in the middle column (a block behind it stops the player on it).
-	static void DieAhead(CGame game)
+	// The score of the gold taken so far, 10 a coin: rooms hold coins, and crates that may drop
+	// some, at random. It is the gold saved, which starts at 0 with a test's own prefs.
+	static int GoldScore(CGame game) => game.gameSave.Gold * game.RogueMode.scoreGoldMultiplier;
+
+	// The summary's score rows (level, enemies, rooms, mazes, gold) added up.
+	static int Rows(CRogueMode rogue) => new[] { rogue.summaryLevelScoreText, rogue.summaryEnemiesScoreText, rogue.summaryRoomsScoreText,
+		rogue.summaryMazesScoreText, rogue.summaryGoldScoreText }.Sum(t => int.Parse(t[0].text, System.Globalization.NumberStyles.AllowThousands));
+
+	// Dies in a pit two tiles ahead in the middle column (a block behind it stops the player on it),
+	// after taking coins on the tile between when asked.
+	static void DieAhead(CGame game, bool coins = false)
 	{
 		int way = game.RogueMode.EnteringDoorIndex == 0 || game.RogueMode.currentRogueRoom.roomType == "deadEndDown" ? 1 : -1;
 		int row = (int)Math.Round((16 - game.player.transform.position.z) / 4) + 2 * way;
+		if (coins)
+		{
+			CPickup gold = ((GameObject)UnityEngine.Object.Instantiate(game.pfbPickupsCoins, game.tiles[2, row - way], Quaternion.identity)).GetComponent<CPickup>();
+			(gold.column, gold.row) = (2, row - way);
+			game.objects.Add(gold.gameObject);
+		}
 		game.CreatePit(game.tiles[2, row]);
 		game.CreateBlock(game.tiles[2, row + way], false, false);
 		Until(() => game.GameState == CGame.eGameState.DEAD, 6, "dead");
@@ -218,14 +233,14 @@ public class RogueTests
 		Assert.Equal("hallVert", hall.roomType);
 		Assert.True(hall.visited && !first.isExit);
 		Assert.Equal("100/200", game.RogueMode.hudXpBarText.text);
-		Assert.Equal(200, game.RogueMode.Score);
+		Assert.Equal(200 + GoldScore(game), game.RogueMode.Score);
 
 		// Back up or down the way it came: the first room as it was left, and no new xp.
 		Swipe(game.RogueMode.EnteringDoorIndex == 0 ? 300 : -300);
 		Until(() => game.RogueMode.currentRogueRoom == first && game.GameState == CGame.eGameState.ENTERING, 8, "back in the first room");
 		Assert.Equal(left, Contents(game));
 		Until(() => game.GameState == CGame.eGameState.RUNNING, 3, "running again");
-		Assert.Equal(200, game.RogueMode.Score);
+		Assert.Equal(200 + GoldScore(game), game.RogueMode.Score);
 		Assert.Equal("100/200", game.RogueMode.hudXpBarText.text);
 	}
 
@@ -255,7 +270,7 @@ public class RogueTests
 		Until(() => game.RogueMode.GetMazesVistedText() == "Second" && game.GameState == CGame.eGameState.RUNNING, 10, "second maze");
 		Assert.Equal("Level 2", game.RogueMode.loadingMazeLevelText[0].text);
 		Assert.True(game.RogueMode.currentRogueRoom.isEntrance && !game.RogueMode.currentRogueRoom.isExit);
-		Assert.Equal(200 + 200 + 1000 + 500, game.RogueMode.Score);
+		Assert.Equal(200 + 200 + 1000 + 500 + GoldScore(game), game.RogueMode.Score);
 	}
 
 	[Fact]
@@ -283,18 +298,26 @@ public class RogueTests
 		CGame game = Rogue();
 		Play(game);
 		NextRoom(game);
-		DieAhead(game);
+		DieAhead(game, true);
 		CRogueMode rogue = game.RogueMode;
 		Assert.NotEmpty(rogue.summaryDeathReason);
 		Assert.Equal(rogue.summaryDeathReason, rogue.summaryReasonText[0].text);
 		Assert.Equal("1", rogue.summaryLevelNumText[0].text);
 		Assert.Equal("2", rogue.summaryRoomsNumText[0].text);
-		Assert.Equal("200", rogue.summaryTotalScoreText[0].text);
+		// The rows add up to the total, the gold row (those coins and any met on the way, 10 points a
+		// coin) in it.
+		int gold = game.gameSave.Gold, score = 200 + gold * 10;
+		Assert.True(gold >= 8);
+		Assert.Equal(gold.ToString(), rogue.summaryGoldNumText[0].text);
+		Assert.Equal((gold * 10).ToString("#,#"), rogue.summaryGoldScoreText[0].text);
+		Assert.Equal(score, Rows(rogue));
+		Assert.Equal(score, rogue.Score);
+		Assert.Equal(score.ToString("#,#"), rogue.summaryTotalScoreText[0].text);
 		Assert.True(rogue.RankUp.playerPerksObj.activeSelf);
 		Assert.All(rogue.RankUp.perks, p => Assert.Equal(p.GetCurrentDesc(), p.currentPerkUiText[0].text));
-		Assert.Equal(200, game.gameSave.FreeRunScore);
-		Assert.Equal(200, PlayerPrefs.GetInt("freeRunScore0"));
-		Assert.Equal(200, SA_Singleton<GooglePlayManager>.instance.Scores.Values.Single());
+		Assert.Equal(score, game.gameSave.FreeRunScore);
+		Assert.Equal(score, PlayerPrefs.GetInt("freeRunScore0"));
+		Assert.Equal(score, SA_Singleton<GooglePlayManager>.instance.Scores.Values.Single());
 
 		// Play: a new run from the first maze; a lower score keeps the best one.
 		rogue.uiButtonPlay();
@@ -303,8 +326,9 @@ public class RogueTests
 		Assert.True(rogue.currentRogueRoom.isEntrance);
 		Assert.Equal(0, rogue.Score);
 		DieAhead(game);
-		Assert.Equal("0", rogue.summaryTotalScoreText[0].text);
-		Assert.Equal(200, game.gameSave.FreeRunScore);
+		int again = GoldScore(game) - gold * 10;
+		Assert.Equal(again == 0 ? "0" : again.ToString("#,#"), rogue.summaryTotalScoreText[0].text);
+		Assert.Equal(Math.Max(score, again), game.gameSave.FreeRunScore);
 	}
 
 	[Fact]
@@ -324,7 +348,7 @@ public class RogueTests
 		Until(() => game.GameState == CGame.eGameState.RUNNING, 3, "room replayed");
 		Assert.Same(hall, rogue.currentRogueRoom);
 		Assert.Equal(game.player.maxHealth, game.player.health);
-		Assert.Equal(200, rogue.Score);
+		Assert.Equal(200 + GoldScore(game), rogue.Score);
 
 		// The next continue costs 10: refused with 7 gems.
 		DieAhead(game);
