@@ -191,7 +191,7 @@ public class CPlayer : MonoBehaviour
 				float ahead = (float)System.Math.Ceiling((along - 0.01f) / tileSize) * tileSize - along;
 				if (ahead <= step)
 				{
-					tile = new Vector3((float)System.Math.Round((pos.x + dirs[dir].x * ahead) / tileSize) * tileSize, pos.y, (float)System.Math.Round((pos.z + dirs[dir].z * ahead) / tileSize) * tileSize);
+					tile = nearestTile(pos + dirs[dir] * ahead);
 					if (turnDir >= 0)
 					{
 						pos = tile;
@@ -267,6 +267,12 @@ public class CPlayer : MonoBehaviour
 	private bool free()
 	{
 		return game.GameState == CGame.eGameState.RUNNING || game.GameState == CGame.eGameState.SLIDING;
+	}
+
+	// The tile centre nearest p, at p's height.
+	private static Vector3 nearestTile(Vector3 p)
+	{
+		return new Vector3((float)System.Math.Round(p.x / tileSize) * tileSize, p.y, (float)System.Math.Round(p.z / tileSize) * tileSize);
 	}
 
 	// Stops where it is, facing the target, when free to begin an action; the first blow or whack
@@ -735,8 +741,7 @@ public class CPlayer : MonoBehaviour
 		// they can hurt. A call on the step after one on the same tile (the one nearest the player)
 		// goes on with that contact, so only a contact's first step hurts; as each hazard fills its
 		// own tile, a call on another tile is another hazard's first contact.
-		Vector3 pos = transform.position;
-		Vector3 onTile = new Vector3((float)System.Math.Round(pos.x / tileSize) * tileSize, 0, (float)System.Math.Round(pos.z / tileSize) * tileSize);
+		Vector3 onTile = nearestTile(transform.position);
 		if (Time.time - hazardTime > Time.fixedDeltaTime * 1.5f || onTile.x != hazardTile.x || onTile.z != hazardTile.z)
 		{
 			hurt(hazardDamage, "Caught\nby a Trap");
