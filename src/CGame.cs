@@ -1088,7 +1088,7 @@ public class CGame : MonoBehaviour
 				uiMainAdventureScoreText2.text = uiMainAdventureScoreText.text;
 				uiMainAdventureScoreText3.text = uiMainAdventureScoreText.text;
 
-				System.TimeSpan ts = System.TimeSpan.FromMilliseconds(gameSave.TotalTime);
+				System.TimeSpan ts = System.TimeSpan.FromMilliseconds(System.Math.Round(gameSave.TotalTime / 10) * 10);
 				// Hours are printed but not days, so totals of 24 hours or more lose the day part.
 				string timeString = ts.Hours.ToString("00") +  ":" + ts.Minutes.ToString("00") +  ":" + ts.Seconds.ToString("00") + "." + (ts.Milliseconds / 10f).ToString("00");
 				
@@ -1487,7 +1487,7 @@ public class CGame : MonoBehaviour
 				setUiText(uiOverworldLavaRoomsText, gameSave.AreaStats[0].RoomsBeaten + "/50");
 				setUiText(uiOverworldLavaChallengesText, gameSave.AreaStats[0].ChallengesCompleted + "/150");
 				setUiText(uiOverworldLavaScoreText, ((gameSave.AreaStats[0].TotalScore == 0) ? "0" : gameSave.AreaStats[0].TotalScore.ToString("#,#")));
-				System.TimeSpan areaTs = System.TimeSpan.FromMilliseconds(gameSave.AreaStats[0].TotalTime);
+				System.TimeSpan areaTs = System.TimeSpan.FromMilliseconds(System.Math.Round(gameSave.AreaStats[0].TotalTime / 10) * 10);
 				string areaTimeString = areaTs.Minutes.ToString("00") +  ":" + areaTs.Seconds.ToString("00") + "." + (areaTs.Milliseconds / 10f).ToString("00");
 				setUiText(uiOverworldLavaTimeText, areaTimeString);
 				
@@ -1497,7 +1497,7 @@ public class CGame : MonoBehaviour
 					setUiText(uiOverworldIceRoomsText, gameSave.AreaStats[1].RoomsBeaten + "/50");
 					setUiText(uiOverworldIceChallengesText, gameSave.AreaStats[1].ChallengesCompleted + "/150");
 					setUiText(uiOverworldIceScoreText, ((gameSave.AreaStats[1].TotalScore == 0) ? "0" : gameSave.AreaStats[1].TotalScore.ToString("#,#")));
-					areaTs = System.TimeSpan.FromMilliseconds(gameSave.AreaStats[1].TotalTime);
+					areaTs = System.TimeSpan.FromMilliseconds(System.Math.Round(gameSave.AreaStats[1].TotalTime / 10) * 10);
 					areaTimeString = areaTs.Minutes.ToString("00") +  ":" + areaTs.Seconds.ToString("00") + "." + (areaTs.Milliseconds / 10f).ToString("00");
 					setUiText(uiOverworldIceTimeText, areaTimeString);
 
@@ -1518,7 +1518,7 @@ public class CGame : MonoBehaviour
 					setUiText(uiOverworldMetalRoomsText, gameSave.AreaStats[2].RoomsBeaten + "/50");
 					setUiText(uiOverworldMetalChallengesText, gameSave.AreaStats[2].ChallengesCompleted + "/150");
 					setUiText(uiOverworldMetalScoreText, ((gameSave.AreaStats[2].TotalScore == 0) ? "0" : gameSave.AreaStats[2].TotalScore.ToString("#,#")));
-					areaTs = System.TimeSpan.FromMilliseconds(gameSave.AreaStats[2].TotalTime);
+					areaTs = System.TimeSpan.FromMilliseconds(System.Math.Round(gameSave.AreaStats[2].TotalTime / 10) * 10);
 					areaTimeString = areaTs.Minutes.ToString("00") +  ":" + areaTs.Seconds.ToString("00") + "." + (areaTs.Milliseconds / 10f).ToString("00");
 					setUiText(uiOverworldMetalTimeText, areaTimeString);
 
@@ -1539,7 +1539,7 @@ public class CGame : MonoBehaviour
 					setUiText(uiOverworldMagicRoomsText, gameSave.AreaStats[3].RoomsBeaten + "/50");
 					setUiText(uiOverworldMagicChallengesText, gameSave.AreaStats[3].ChallengesCompleted + "/150");
 					setUiText(uiOverworldMagicScoreText, ((gameSave.AreaStats[3].TotalScore == 0) ? "0" : gameSave.AreaStats[3].TotalScore.ToString("#,#")));
-					areaTs = System.TimeSpan.FromMilliseconds(gameSave.AreaStats[3].TotalTime);
+					areaTs = System.TimeSpan.FromMilliseconds(System.Math.Round(gameSave.AreaStats[3].TotalTime / 10) * 10);
 					areaTimeString = areaTs.Minutes.ToString("00") +  ":" + areaTs.Seconds.ToString("00") + "." + (areaTs.Milliseconds / 10f).ToString("00");
 					setUiText(uiOverworldMagicTimeText, areaTimeString);
 
@@ -1692,7 +1692,7 @@ public class CGame : MonoBehaviour
 				setUiText(uiMapChallengesText, gameSave.AreaStats[CurrentWorld].ChallengesCompleted + "/150");
 				string scoreString = ((gameSave.AreaStats[CurrentWorld].TotalScore == 0) ? "0" : gameSave.AreaStats[CurrentWorld].TotalScore.ToString("#,#"));
 				setUiText(uiMapScoreText, scoreString);
-				System.TimeSpan mapTs = System.TimeSpan.FromMilliseconds(gameSave.AreaStats[CurrentWorld].TotalTime);
+				System.TimeSpan mapTs = System.TimeSpan.FromMilliseconds(System.Math.Round(gameSave.AreaStats[CurrentWorld].TotalTime / 10) * 10);
 				string mapTimeString = mapTs.Minutes.ToString("00") +  ":" + mapTs.Seconds.ToString("00") + "." + (mapTs.Milliseconds / 10f).ToString("00");
 				setUiText(uiMapTimeText, mapTimeString);
 				
@@ -2219,14 +2219,17 @@ public class CGame : MonoBehaviour
 				if (previousState == CGame.eGameState.ENTERING)
 				{
 					roomMilliseconds = 0;
-					entrance.geo.SetActive(true);
-					entrance.ground.SetActive(false);
-					entrance.triggerEnter.SetActive(false);
+					if (isRogue == false)
+					{
+						entrance.geo.SetActive(true);
+						entrance.ground.SetActive(false);
+						entrance.triggerEnter.SetActive(false);
 					
-					exit.geo.SetActive(false);
-					exit.ground.SetActive(true);
-					exit.exitUI.SetActive(true);
-					exit.triggerExit.SetActive(true);
+						exit.geo.SetActive(false);
+						exit.ground.SetActive(true);
+						exit.exitUI.SetActive(true);
+						exit.triggerExit.SetActive(true);
+					}
 					
 					player.statusXform.gameObject.SetActive(true);
 				}

@@ -34,7 +34,7 @@ public class CIceDrop : MonoBehaviour {
 		icicleHeights = new float[icicles.Length];
 		dropped = new bool[icicles.Length];
 		for (int i = 0; i < icicles.Length; ++i){
-			icicleHeights[i] = icicles[i].position.y;
+			icicleHeights[i] = icicles[i].localPosition.y;
 			dropped[i] = false;
 		}
 		dropTime = Time.time + 1.0f;

@@ -273,9 +273,9 @@ public class CMenuRoomStats : MonoBehaviour
             string score = gameSave.AreaStats[this.game.CurrentWorld].TotalScore == 0 ? "0" : gameSave.AreaStats[this.game.CurrentWorld].TotalScore.ToString("#,#");
             this.game.setUiText(this.overlayScoreText, score);
 
-            TimeSpan totalTimeSpan = TimeSpan.FromMilliseconds(this.gameSave.AreaStats[this.game.CurrentWorld].TotalTime);
-            // Shown as minutes, seconds and hundredths. Example: 83456 ms gives "01:23.46", since
-            // 456 / 10 = 45.6 rounds to 46.
+            TimeSpan totalTimeSpan = TimeSpan.FromMilliseconds(Math.Round(this.gameSave.AreaStats[this.game.CurrentWorld].TotalTime / 10) * 10);
+            // Shown as minutes, seconds and hundredths, rounded to the hundredth first so that 995 ms
+            // and up carry into the seconds. Example: 83456 ms gives "01:23.46".
             string totalTimeString = totalTimeSpan.Minutes.ToString("00") + ":" + totalTimeSpan.Seconds.ToString("00") + "." + (totalTimeSpan.Milliseconds / 10.0f).ToString("00");
             this.game.setUiText(this.overlayTimeText, totalTimeString);
 

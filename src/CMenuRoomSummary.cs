@@ -361,10 +361,10 @@ public class CMenuRoomSummary : MonoBehaviour
                 // 200 points per health point, so 30 health gives 6,000.
                 healthBonus = (game.player.health * 200);
 
-                // The score tally only plays when these bonuses together beat the stored best
-                // score. Otherwise the screen jumps to the stars and the score is neither counted
-                // up nor saved.
-                if ( timeBonus + enemyBonus + healthBonus > roomStats.Score )
+                // The score tally plays whenever there is a bonus to count up; only a score that
+                // beats the stored best is saved, in SCORE_NEWRECORD. With no bonus the screen
+                // jumps to the stars.
+                if ( timeBonus + enemyBonus + healthBonus > 0 )
                 {
                     game.toggleUiText( finalScoreText, false );
                     game.toggleUiText( highScoreText, false );

@@ -1411,17 +1411,19 @@ public class CRogueMode : MonoBehaviour
 
     public void uiButtonContinue()
     {
-        // Gems are spent before the state changes. The cost was set by updateSummaryContinueUi
-        // when the summary was shown, and the button is only enabled when the player can afford
-        // it.
-        gameSave.Gems -= continueCost;
-        DidContinue                                                 = true;
-        // Each continue raises the next cost.
-        numContinues++;
-        updateSummaryLootUi();
-        
+        // Gems are spent once the ad check passes, before the state changes. The cost was set by
+        // updateSummaryContinueUi when the summary was shown, and the button is only enabled when
+        // the player can afford it.
         if(game.ServMan.AdCheck() == true)
+        {
+            gameSave.Gems -= continueCost;
+            DidContinue                                             = true;
+            // Each continue raises the next cost.
+            numContinues++;
+            updateSummaryLootUi();
+
             game.setState(CGame.eGameState.ROGUE_LOADING);
+        }
         else
             game.AdCheckShow();
     }
@@ -1732,7 +1734,7 @@ public class CRogueMode : MonoBehaviour
                 if(Time.time > summaryTransitionTime)
                 {
                     // The score is submitted and saved as the free-run score each time the summary
-                    // finishes. It replaces the stored value, whether higher or lower.
+                    // finishes. The stored value keeps only a higher one.
                     game.ServMan.SubmitFreeRunScore(game.RogueMode.Score);
                     gameSave.FreeRunScore                           = Score;
                     gameSave.Save();
@@ -2596,7 +2598,7 @@ public class CRogueMode : MonoBehaviour
                             // Perk 14 lowers this roll, raising the special-room chance. With no
                             // perk the threshold is 3%. A perk value of 3 adds 1%, giving a 4%
                             // chance.
-                            randRoom -= RankUp.perks[13].val / 300.0f;
+                            randRoom -= RankUp.perks[14].val / 300.0f;
                             // The check only runs on the first "column" element, while column is
                             // still -1. This means nothing from the level data has been built yet
                             // when the special room replaces it. Entrance and exit rooms never

@@ -353,23 +353,21 @@ public class CRogueRankUp : MonoBehaviour {
 			int index = selectionIndices[selectedIndex];
 			
 			if( perks[index].type == ePerkType.CRITICAL_CHANCE ) {
-				// The chance still equals its default only on the first pick, so the AMOUNT perk
-				// is added once and never duplicated.
-				if( perks[index].val == perks[index].valDefault )
+				// The first pick adds the AMOUNT perk, once and never duplicated, even where loot
+				// or a spell raised the chance before.
+				if( !availablePerks.Contains( (int)ePerkType.CRITICAL_AMOUNT ) )
 					availablePerks.Add( (int)ePerkType.CRITICAL_AMOUNT );
 			} else if( perks[index].type == ePerkType.COUNTER_CHANCE ) {
-				if( perks[index].val == perks[index].valDefault )
+				if( !availablePerks.Contains( (int)ePerkType.COUNTER_AMOUNT ) )
 					availablePerks.Add( (int)ePerkType.COUNTER_AMOUNT );
 			} else if( perks[index].type == ePerkType.LEECH_CHANCE ) {
-				if( perks[index].val == perks[index].valDefault )
+				if( !availablePerks.Contains( (int)ePerkType.LEECH_AMOUNT ) )
 					availablePerks.Add( (int)ePerkType.LEECH_AMOUNT );
 			} else if( perks[index].type == ePerkType.CHAIN_CHANCE ) {
-				if( perks[index].val == perks[index].valDefault )
+				if( !availablePerks.Contains( (int)ePerkType.CHAIN_AMOUNT ) )
 					availablePerks.Add( (int)ePerkType.CHAIN_AMOUNT );
 			}
 			
-			// Increment runs after the default check above; reversing the order would never unlock
-			// the AMOUNT perks.
 			perks[index].Increment();
 			perks[index].UpdateCurrentPerkUi( false );
 			game.RogueMode.AddHudPerk( perks[index].perkSprite );

@@ -75,7 +75,7 @@ public class CSimpleMusicManager : MonoBehaviour
 
     public void ToggleMusicForAd(bool on)
     {
-        if (on)
+        if (on && gameSave.MusicOn == 1)
         {
             menuMusic.volume = maxVolume;
             interludeMusic.volume = maxVolume;

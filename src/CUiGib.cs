@@ -19,7 +19,7 @@ public class CUiGib : MonoBehaviour
         xForm = gameObject.GetComponent<RectTransform>();
         xForm.anchoredPosition = xForm.anchoredPosition + new Vector2(0f, offset);
         img = gameObject.GetComponent<Image>();
-        vel = new Vector2(Mathf.Sin(xForm.rotation.eulerAngles.y), Mathf.Cos(xForm.rotation.eulerAngles.y));
+        vel = new Vector2(Mathf.Sin(xForm.rotation.eulerAngles.y * Mathf.Deg2Rad), Mathf.Cos(xForm.rotation.eulerAngles.y * Mathf.Deg2Rad));
         rot = Random.Range(100f, 300f);
         if (Random.value > 0.5f)
         {

@@ -224,12 +224,21 @@ public class MenuTests : System.IDisposable
 		game.uiButtonPlayMovie();
 		game.uiButtonWatchReplays();
 		Assert.Equal((1, 1), (Everyplay.Plays, Everyplay.Shows));
+
+		// A replay under the best score: the score is tallied and the best shown and kept.
+		room.Score = 99999;
+		PlayRoom1(game);
+		StubEngine.Run(6);
+		CMenuRoomSummary summary = game.uiRoomSummaryObj.GetComponent<CMenuRoomSummary>();
+		Assert.Equal("Best: 99,999", summary.highScoreText[0].text);
+		Assert.Equal(99999, room.Score);
 	}
 
 	[Fact]
 	public void EveryThirdRoomSummaryShowsAnAdWhileAdsAreOn()
 	{
 		CGame game = AtMainMenu(online: true);
+		game.uiButtonToggleMusic();
 		ToMap(game);
 		for (int run = 1; run <= 3; run++)
 		{
@@ -238,6 +247,8 @@ public class MenuTests : System.IDisposable
 			Assert.Equal(run == 3 ? 1 : 0, HZVideoAd.Shown.Count);
 		}
 		Assert.Equal("default", HZVideoAd.Shown[0]);
+		// The music switched off stays off after the ad.
+		Assert.All(new[] { "Menu Music", "Interlude Music" }, name => Assert.Equal(0f, StubEngine.Find(name).GetComponent<AudioSource>().volume));
 	}
 
 	[Fact]

@@ -250,20 +250,28 @@ public class RogueTests
 	{
 		CGame game = Rogue();
 		Play(game);
+		// Three perks on offer, the critical chance already raised by a loot pickup.
+		CRogueRankUp rankUp = game.RogueMode.RankUp;
+		rankUp.availablePerks.RemoveAll(p => p > (int)CRogueRankUp.ePerkType.COUNTER_CHANCE);
+		rankUp.GotSpecialPickup(CPickup.ePickupType.LOOT_SWORDHIGH);
 		NextRoom(game);
 		// The third room's 100 xp makes 200: the run pauses for a rank-up.
 		Until(() => game.RogueMode.RankingUp, 15, "rank-up");
 		Assert.Equal(CGame.eGameState.PAUSED, game.GameState);
 		Assert.Equal("2", game.RogueMode.hudPlayerLevelText.text);
-		CRogueRankUp rankUp = game.RogueMode.RankUp;
 		Until(() => !rankUp.newPerk3Button.interactable, 3, "slots spinning");
 		Until(() => rankUp.newPerk3Button.interactable, 6, "slots locked");
 		int[] before = rankUp.perks.Select(p => p.val).ToArray();
-		rankUp.uiButtonSelectPerk(2);
+		UnityEngine.UI.Image[] slots = { rankUp.newPerk1Image, rankUp.newPerk2Image, rankUp.newPerk3Image };
+		int slot = Array.FindIndex(slots, i => i.sprite == rankUp.perks[(int)CRogueRankUp.ePerkType.CRITICAL_CHANCE].perkSprite);
+		rankUp.uiButtonSelectPerk(slot);
 		CPerk raised = Assert.Single(rankUp.perks, p => p.val != before[(int)p.type]);
+		Assert.Equal(CRogueRankUp.ePerkType.CRITICAL_CHANCE, raised.type);
 		Assert.Equal(before[(int)raised.type] + raised.valIncrement, raised.val);
-		Assert.Equal(rankUp.newPerk3Text[0].text, raised.baseText + "\n+" + raised.val + (raised.isFraction ? "%" : ""));
+		Assert.Equal(new[] { rankUp.newPerk1Text, rankUp.newPerk2Text, rankUp.newPerk3Text }[slot][0].text, raised.baseText + "\n+" + raised.val + (raised.isFraction ? "%" : ""));
 		Assert.Contains(game.RogueMode.hudPerks, h => h.gameObject.activeSelf && h.sprite == raised.perkSprite);
+		// Its first pick brings the critical damage perk into the pool.
+		Assert.Contains((int)CRogueRankUp.ePerkType.CRITICAL_AMOUNT, rankUp.availablePerks);
 		Until(() => game.GameState == CGame.eGameState.RUNNING, 3, "back to running");
 		Assert.True(game.RogueMode.currentRogueRoom.isExit);
 
@@ -290,6 +298,24 @@ public class RogueTests
 		Assert.DoesNotContain(room.tiles.Cast<CRogueTile>(), t => t.type == "editorLava");
 		// Every free floor tile (not the door's or the centre) gets a crate, 15% without the perk.
 		Assert.True(room.tiles.Cast<CRogueTile>().Count(t => t.breakableType == CBreakable.eBreakableType.CRATE) > 30);
+	}
+
+	[Fact]
+	public void ThePickupsValuePerkTurnsARoomIntoATreasureRoomOfGems()
+	{
+		CGame game = Rogue();
+		game.RogueMode.SpellSelect.GenerateSpellFromReward(new CWebRewardSpell
+		{
+			perk1 = (int)CRogueRankUp.ePerkType.PICKUPS_AMOUNT, val1 = 300,
+			perk2 = (int)CRogueRankUp.ePerkType.LESS_ENEMIES, val2 = 100,
+			perk3 = (int)CRogueRankUp.ePerkType.LESS_HAZARDS, val3 = 100,
+		});
+		Play(game);
+		// The hall, neither entrance nor exit: its inner 3 x 7 tiles all hold gems.
+		CRogueRoom hall = NextRoom(game);
+		for (int col = 1; col < 4; col++)
+			for (int row = 1; row < 8; row++)
+				Assert.Equal(CPickup.ePickupType.GEM, hall.tiles[col, row].pickupType);
 	}
 
 	[Fact]
@@ -344,6 +370,15 @@ public class RogueTests
 		Assert.True(rogue.summaryContinueObj.GetComponent<UnityEngine.UI.Button>().interactable);
 		Assert.Equal("5", rogue.summaryContinueCostText[0].text);
 
+		// Offline, the ad check stops each press before any gem is spent.
+		InternetReachabilityVerifier.Instance.status = InternetReachabilityVerifier.Status.Offline;
+		rogue.uiButtonContinue();
+		game.AdCheckHide();
+		rogue.uiButtonContinue();
+		Assert.True(game.uiAdCheckObj.activeSelf);
+		Assert.Equal(12, game.gameSave.Gems);
+		game.AdCheckHide();
+		InternetReachabilityVerifier.Instance.status = InternetReachabilityVerifier.Status.NetVerified;
 		rogue.uiButtonContinue();
 		Assert.Equal(7, game.gameSave.Gems);
 		Until(() => game.GameState == CGame.eGameState.RUNNING, 3, "room replayed");
