@@ -526,19 +526,19 @@ public class CGame : MonoBehaviour
 	{
 		// Tile grid: 5 columns from x = -8 to 8 and 9 rows from z = 16 down to -16, 4 units apart.
 		// Index [column, row], with row 0 at the top.
-		float row = -8;
-		float column = 16;
+		float x = -8;
+		float z = 16;
 
 		tiles = new Vector3[5, 9];
 		for (int i = 0; i < 5; i++)
 		{
 			for (int j = 0; j < 9; j++)
 			{
-				tiles[i, j] = new Vector3(row, 0, column);
-				column = column - 4;
+				tiles[i, j] = new Vector3(x, 0, z);
+				z = z - 4;
 			}
-			row = row + 4;
-			column = 16;
+			x = x + 4;
+			z = 16;
 		}
 		
 		setRoomScrollPositions();
@@ -3777,29 +3777,29 @@ public class CGame : MonoBehaviour
 		{
 			// Defaults to forward when the tile gives no direction.
 			playerWarp.warpDir = Vector3.forward;
-			string isDirUpString = reader["detailPlayerWarpDirUp"];
-			if (isDirUpString != null && isDirUpString == "true")
+			string warpDirString = reader["detailPlayerWarpDirUp"];
+			if (warpDirString != null && warpDirString == "true")
 			{
 				playerWarp.warpDir = Vector3.forward;
 			}
 			else
 			{
-				isDirUpString = reader["detailPlayerWarpDirDown"];
-				if (isDirUpString != null && isDirUpString == "true")
+				warpDirString = reader["detailPlayerWarpDirDown"];
+				if (warpDirString != null && warpDirString == "true")
 				{
 					playerWarp.warpDir = Vector3.back;
 				}
 				else
 				{
-					isDirUpString = reader["detailPlayerWarpDirLeft"];
-					if (isDirUpString != null && isDirUpString == "true")
+					warpDirString = reader["detailPlayerWarpDirLeft"];
+					if (warpDirString != null && warpDirString == "true")
 					{
 						playerWarp.warpDir = Vector3.left;
 					}
 					else
 					{
-						isDirUpString = reader["detailPlayerWarpDirRight"];
-						if (isDirUpString != null && isDirUpString == "true")
+						warpDirString = reader["detailPlayerWarpDirRight"];
+						if (warpDirString != null && warpDirString == "true")
 						{
 							playerWarp.warpDir = Vector3.right;
 						}
@@ -4035,8 +4035,8 @@ public class CGame : MonoBehaviour
 			SetCornerColors(corners);
 		}
 
-		string wallPropTopString = reader["detailPropTop"];
-		if (wallPropTopString != null && wallPropTopString == "true")
+		string wallPropString = reader["detailPropTop"];
+		if (wallPropString != null && wallPropString == "true")
 		{
 			GameObject thingObj = (GameObject) Instantiate(pfbPropsTop[Random.Range(0, pfbPropsTop.Length)], tiles[column, row], Quaternion.identity);
 			objects.Add(thingObj);
@@ -4047,8 +4047,8 @@ public class CGame : MonoBehaviour
 			}
 		}
 		
-		wallPropTopString = reader["detailPropRight"];
-		if (wallPropTopString != null && wallPropTopString == "true")
+		wallPropString = reader["detailPropRight"];
+		if (wallPropString != null && wallPropString == "true")
 		{
 			GameObject thingObj = (GameObject) Instantiate(pfbPropsRight[Random.Range(0, pfbPropsRight.Length)], tiles[column, row], Quaternion.identity);
 			objects.Add(thingObj);
@@ -4059,8 +4059,8 @@ public class CGame : MonoBehaviour
 			}
 		}
 		
-		wallPropTopString = reader["detailPropBottom"];
-		if (wallPropTopString != null && wallPropTopString == "true")
+		wallPropString = reader["detailPropBottom"];
+		if (wallPropString != null && wallPropString == "true")
 		{
 			GameObject thingObj = (GameObject) Instantiate(pfbPropsBottom[Random.Range(0, pfbPropsBottom.Length)], tiles[column, row], Quaternion.identity);
 			objects.Add(thingObj);
@@ -4071,8 +4071,8 @@ public class CGame : MonoBehaviour
 			}
 		}
 		
-		wallPropTopString = reader["detailPropLeft"];
-		if (wallPropTopString != null && wallPropTopString == "true")
+		wallPropString = reader["detailPropLeft"];
+		if (wallPropString != null && wallPropString == "true")
 		{
 			GameObject thingObj = (GameObject) Instantiate(pfbPropsLeft[Random.Range(0, pfbPropsLeft.Length)], tiles[column, row], Quaternion.identity);
 			objects.Add(thingObj);

@@ -645,7 +645,7 @@ public class CGameSave : MonoBehaviour
         // the hard-coded counts in TotalScore and CompletedChallengesOfTypeInArea.
         AreaStats = new CAreaStats[4];
         RoomStats = new CRoomStats[4, 50];
-        string text;
+        string prefsKey;
         for (int worldIndex = 0; worldIndex < 4; ++worldIndex)
         {
             int totalScore = 0;
@@ -653,40 +653,39 @@ public class CGameSave : MonoBehaviour
             int roomsCompleted = 0;
             int challengesCompleted = 0;
 
-            CGameSave.CAreaStats areaStats = new CAreaStats();
-            AreaStats[worldIndex] = areaStats;
+            AreaStats[worldIndex] = new CAreaStats();
 
             for (int roomIndex = 0; roomIndex < 50; ++roomIndex)
             {
                 CGameSave.CRoomStats roomStats = new CRoomStats();
                 roomStats.game = game;
 
-                text = sWorld + worldIndex + sRoom + roomIndex + sUnlocked;
-                if (!reset && PlayerPrefs.HasKey(text))
-                    roomStats.Unlocked = PlayerPrefs.GetInt(text) == 1 ? true : false;
+                prefsKey = sWorld + worldIndex + sRoom + roomIndex + sUnlocked;
+                if (!reset && PlayerPrefs.HasKey(prefsKey))
+                    roomStats.Unlocked = PlayerPrefs.GetInt(prefsKey) == 1 ? true : false;
                 else
                 {
                     // By default only the first room of each area starts unlocked.
                     if (roomIndex == 0)
                     {
                         roomStats.Unlocked = true;
-                        PlayerPrefs.SetInt(text, 1);
+                        PlayerPrefs.SetInt(prefsKey, 1);
                     }
                     else
                     {
                         roomStats.Unlocked = false;
-                        PlayerPrefs.SetInt(text, 0);
+                        PlayerPrefs.SetInt(prefsKey, 0);
                     }
                     registerPrefsChanges = true;
                 }
 
-                text = sWorld + worldIndex + sRoom + roomIndex + sBeaten;
-                if (!reset && PlayerPrefs.HasKey(text))
-                    roomStats.Beaten = PlayerPrefs.GetInt(text) == 1 ? true : false;
+                prefsKey = sWorld + worldIndex + sRoom + roomIndex + sBeaten;
+                if (!reset && PlayerPrefs.HasKey(prefsKey))
+                    roomStats.Beaten = PlayerPrefs.GetInt(prefsKey) == 1 ? true : false;
                 else
                 {
                     roomStats.Beaten = false;
-                    PlayerPrefs.SetInt(text, 0);
+                    PlayerPrefs.SetInt(prefsKey, 0);
                     registerPrefsChanges = true;
                 }
                 // The counters are rebuilt from the room flags, so stored totals never drift from
@@ -697,13 +696,13 @@ public class CGameSave : MonoBehaviour
                 }
 
 
-                text = sWorld + worldIndex + sRoom + roomIndex + sGotStar1;
-                if (!reset && PlayerPrefs.HasKey(text))
-                    roomStats.GotStar1 = PlayerPrefs.GetInt(text) == 1 ? true : false;
+                prefsKey = sWorld + worldIndex + sRoom + roomIndex + sGotStar1;
+                if (!reset && PlayerPrefs.HasKey(prefsKey))
+                    roomStats.GotStar1 = PlayerPrefs.GetInt(prefsKey) == 1 ? true : false;
                 else
                 {
                     roomStats.GotStar1 = false;
-                    PlayerPrefs.SetInt(text, 0);
+                    PlayerPrefs.SetInt(prefsKey, 0);
                     registerPrefsChanges = true;
                 }
                 if (roomStats.GotStar1)
@@ -711,13 +710,13 @@ public class CGameSave : MonoBehaviour
                     challengesCompleted++;
                 }
 
-                text = sWorld + worldIndex + sRoom + roomIndex + sGotStar2;
-                if (!reset && PlayerPrefs.HasKey(text))
-                    roomStats.GotStar2 = PlayerPrefs.GetInt(text) == 1 ? true : false;
+                prefsKey = sWorld + worldIndex + sRoom + roomIndex + sGotStar2;
+                if (!reset && PlayerPrefs.HasKey(prefsKey))
+                    roomStats.GotStar2 = PlayerPrefs.GetInt(prefsKey) == 1 ? true : false;
                 else
                 {
                     roomStats.GotStar2 = false;
-                    PlayerPrefs.SetInt(text, 0);
+                    PlayerPrefs.SetInt(prefsKey, 0);
                     registerPrefsChanges = true;
                 }
                 if (roomStats.GotStar2)
@@ -725,33 +724,33 @@ public class CGameSave : MonoBehaviour
                     challengesCompleted++;
                 }
 
-                text = sWorld + worldIndex + sRoom + roomIndex + sGotStar3;
-                if (!reset && PlayerPrefs.HasKey(text))
-                    roomStats.GotStar3 = PlayerPrefs.GetInt(text) == 1 ? true : false;
+                prefsKey = sWorld + worldIndex + sRoom + roomIndex + sGotStar3;
+                if (!reset && PlayerPrefs.HasKey(prefsKey))
+                    roomStats.GotStar3 = PlayerPrefs.GetInt(prefsKey) == 1 ? true : false;
                 else
                 {
                     roomStats.GotStar3 = false;
-                    PlayerPrefs.SetInt(text, 0);
+                    PlayerPrefs.SetInt(prefsKey, 0);
                     registerPrefsChanges = true;
                 }
 
-                text = sWorld + worldIndex + sRoom + roomIndex + sTime;
-                if (!reset && PlayerPrefs.HasKey(text))
-                    roomStats.TimeFloat = PlayerPrefs.GetFloat(text);
+                prefsKey = sWorld + worldIndex + sRoom + roomIndex + sTime;
+                if (!reset && PlayerPrefs.HasKey(prefsKey))
+                    roomStats.TimeFloat = PlayerPrefs.GetFloat(prefsKey);
                 else
                 {
                     roomStats.TimeFloat = 60000;
-                    PlayerPrefs.SetFloat(text, 60000);
+                    PlayerPrefs.SetFloat(prefsKey, 60000);
                     registerPrefsChanges = true;
                 }
 
-                text = sWorld + worldIndex + sRoom + roomIndex + sChallengeTime;
+                prefsKey = sWorld + worldIndex + sRoom + roomIndex + sChallengeTime;
                 // Target times always come from the table and are written back when they differ. A
                 // change to the table takes effect on the next launch without a version bump.
                 roomStats.ChallengeTimeFloat = challengeTimes[worldIndex, roomIndex];
-                if (!PlayerPrefs.HasKey(text) || PlayerPrefs.GetFloat(text) != challengeTimes[worldIndex, roomIndex])
+                if (!PlayerPrefs.HasKey(prefsKey) || PlayerPrefs.GetFloat(prefsKey) != challengeTimes[worldIndex, roomIndex])
                 {
-                    PlayerPrefs.SetFloat(text, challengeTimes[worldIndex, roomIndex]);
+                    PlayerPrefs.SetFloat(prefsKey, challengeTimes[worldIndex, roomIndex]);
                     registerPrefsChanges = true;
                 }
                 // The third star is derived, not trusted. It is granted whenever the best time
@@ -759,8 +758,8 @@ public class CGameSave : MonoBehaviour
                 if (!roomStats.GotStar3 && roomStats.TimeFloat <= roomStats.ChallengeTimeFloat)
                 {
                     roomStats.GotStar3 = true;
-                    text = sWorld + worldIndex + sRoom + roomIndex + sGotStar3;
-                    PlayerPrefs.SetInt(text, 1);
+                    prefsKey = sWorld + worldIndex + sRoom + roomIndex + sGotStar3;
+                    PlayerPrefs.SetInt(prefsKey, 1);
                     registerPrefsChanges = true;
                 }
                 // The star is removed only when the time exceeds the target by more than 0.1, to
@@ -770,8 +769,8 @@ public class CGameSave : MonoBehaviour
                 if (roomStats.GotStar3 && roomStats.TimeFloat > roomStats.ChallengeTimeFloat + 0.1f)
                 {
                     roomStats.GotStar3 = false;
-                    text = sWorld + worldIndex + sRoom + roomIndex + sGotStar3;
-                    PlayerPrefs.SetInt(text, 0);
+                    prefsKey = sWorld + worldIndex + sRoom + roomIndex + sGotStar3;
+                    PlayerPrefs.SetInt(prefsKey, 0);
                     registerPrefsChanges = true;
                 }
                 // Counted after the re-check above, so the total reflects the corrected flag.
@@ -781,13 +780,13 @@ public class CGameSave : MonoBehaviour
                 }
 
 
-                text = sWorld + worldIndex + sRoom + roomIndex + sScore;
-                if (!reset && PlayerPrefs.HasKey(text))
-                    roomStats.Score = PlayerPrefs.GetInt(text);
+                prefsKey = sWorld + worldIndex + sRoom + roomIndex + sScore;
+                if (!reset && PlayerPrefs.HasKey(prefsKey))
+                    roomStats.Score = PlayerPrefs.GetInt(prefsKey);
                 else
                 {
                     roomStats.Score = 0;
-                    PlayerPrefs.SetInt(text, 0);
+                    PlayerPrefs.SetInt(prefsKey, 0);
                     registerPrefsChanges = true;
                 }
                 totalScore += roomStats.Score;
@@ -802,21 +801,21 @@ public class CGameSave : MonoBehaviour
             AreaStats[worldIndex].RoomsBeaten = roomsCompleted;
             AreaStats[worldIndex].ChallengesCompleted = challengesCompleted;
 
-            text = sWorld + worldIndex + sUnlocked;
-            if (!reset && PlayerPrefs.HasKey(text))
-                AreaStats[worldIndex].Unlocked = PlayerPrefs.GetInt(text) == 1 ? true : false;
+            prefsKey = sWorld + worldIndex + sUnlocked;
+            if (!reset && PlayerPrefs.HasKey(prefsKey))
+                AreaStats[worldIndex].Unlocked = PlayerPrefs.GetInt(prefsKey) == 1 ? true : false;
             else
             {
                 // By default only area 0 starts unlocked.
                 if (worldIndex == 0)
                 {
                     AreaStats[worldIndex].Unlocked = true;
-                    PlayerPrefs.SetInt(text, 1);
+                    PlayerPrefs.SetInt(prefsKey, 1);
                 }
                 else
                 {
                     AreaStats[worldIndex].Unlocked = false;
-                    PlayerPrefs.SetInt(text, 0);
+                    PlayerPrefs.SetInt(prefsKey, 0);
                 }
                 registerPrefsChanges = true;
             }
@@ -826,7 +825,7 @@ public class CGameSave : MonoBehaviour
             if (DEBUG_UNLOCK_ADVENTURE_AREAS)
             {
                 AreaStats[worldIndex].Unlocked = true;
-                PlayerPrefs.SetInt(text, 1);
+                PlayerPrefs.SetInt(prefsKey, 1);
                 registerPrefsChanges = true;
             }
         }

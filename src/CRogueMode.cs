@@ -2316,9 +2316,9 @@ public class CRogueMode : MonoBehaviour
                                 if(switchMat != null)
                                     switchMat.gameObject.SetActive(true);
                             }
-                            Transform maxSpawn = obj.transform.FindChild("rogueProps");
-                            if(maxSpawn != null)
-                                maxSpawn.gameObject.SetActive(true);
+                            Transform rogueProps = obj.transform.FindChild("rogueProps");
+                            if(rogueProps != null)
+                                rogueProps.gameObject.SetActive(true);
                             game.objects.Add(obj);
                         }
                     }
@@ -2893,9 +2893,9 @@ public class CRogueMode : MonoBehaviour
                                     {
                                         GameObject obj = (GameObject)Instantiate(prefab, game.tiles[column, row], Quaternion.identity);
                                         currentRogueRoom.tiles[column, row].type = type;
-                                        Transform maxSpawn = obj.transform.FindChild("rogueProps");
-                                        if(maxSpawn != null)
-                                            maxSpawn.gameObject.SetActive(true);
+                                        Transform rogueProps = obj.transform.FindChild("rogueProps");
+                                        if(rogueProps != null)
+                                            rogueProps.gameObject.SetActive(true);
                                         game.objects.Add(obj);
                                     }
                                 }
@@ -3431,9 +3431,9 @@ public class CRogueMode : MonoBehaviour
                             wall.allowRandomSpawnOnSwitch = true;
                             wall.column = column;
                             wall.row = row;
-                            Transform maxSpawn = obj.transform.FindChild("rogueProps");
-                            if(maxSpawn != null)
-                                maxSpawn.gameObject.SetActive(true);
+                            Transform rogueProps = obj.transform.FindChild("rogueProps");
+                            if(rogueProps != null)
+                                rogueProps.gameObject.SetActive(true);
                         }
                         currentRogueRoom.tiles[column, row].type = type;
                         game.objects.Add(obj);
@@ -3625,11 +3625,9 @@ public class CRogueMode : MonoBehaviour
         entrances.Clear();
         exits.Clear();
 
-        // The first index is 0..4 and the second is 0..8, matching the [5, 9] allocation in Awake
-        // even though the loop variables are named the other way round.
-        for(int row = 0; row < 5; ++row)
-            for(int col = 0; col < 9; ++col)
-                maze[row, col]                                      = null;
+        for(int col = 0; col < 5; ++col)
+            for(int row = 0; row < 9; ++row)
+                maze[col, row]                                      = null;
     }
 
     public void LoadMaze()

@@ -62,11 +62,11 @@ public class CRogueSpellSelect : MonoBehaviour {
 		xform.SetParent( spellsXform.gameObject.transform );
 		xform.anchoredPosition3D = Vector3.zero;
 		xform.localRotation = Quaternion.identity;
-		CRogueSpell scene = newObj.GetComponent<CRogueSpell>();
+		CRogueSpell rogueSpell = newObj.GetComponent<CRogueSpell>();
 
-		scene.Initialize( game, this, spell );
+		rogueSpell.Initialize( game, this, spell );
 
-		spells.Add( scene );
+		spells.Add( rogueSpell );
 	}
 
 	public void sortSpellObjects() {

@@ -23,7 +23,6 @@ public class CWebCom : MonoBehaviour
     private List<string> ExpiredCodes = new List<string>();
     private string url = "http://www.rewards.example/feed/rewards.xml";
     public static string FeedUrl;   // when set, the feed is fetched from here instead of url
-    private static Dictionary<string, int> qd;
 
     //=====================================================================
 

@@ -300,7 +300,7 @@ namespace UnityEngine
 		static void Triggers()
 		{
 			List<Collider> list = Colliders();
-			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			HashSet<(Collider, Collider)> touchingNow = new HashSet<(Collider, Collider)>();
 			for (int i = 0; i < list.Count; i++)
 			{
 				Box(list[i], out Vector3 a0, out Vector3 a1);
@@ -308,14 +308,14 @@ namespace UnityEngine
 				{
 					Box(list[j], out Vector3 b0, out Vector3 b1);
 					if (a0.x < b1.x && b0.x < a1.x && a0.y < b1.y && b0.y < a1.y && a0.z < b1.z && b0.z < a1.z)
-						now.Add((list[i], list[j]));
+						touchingNow.Add((list[i], list[j]));
 				}
 			}
-			foreach ((Collider a, Collider b) in now)
+			foreach ((Collider a, Collider b) in touchingNow)
 				Trigger(a, b, touching.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter");
 			foreach ((Collider a, Collider b) in touching)
-				if (!now.Contains((a, b))) Trigger(a, b, "OnTriggerExit");
-			touching = now;
+				if (!touchingNow.Contains((a, b))) Trigger(a, b, "OnTriggerExit");
+			touching = touchingNow;
 		}
 		static void Trigger(Collider a, Collider b, string message)
 		{
