@@ -3376,19 +3376,19 @@ public class CGame : MonoBehaviour
 								}
 								else if (type == "editorEnemyEasyWarp")
 								{
-									enemyWarps[0] = tiles[column, row];
+									enemyWarps[(int)CEnemy.eEnemyType.EASY] = tiles[column, row];
 								}
 								else if (type == "editorEnemyMediumWarp")
 								{
-									enemyWarps[1] = tiles[column, row];
+									enemyWarps[(int)CEnemy.eEnemyType.MEDIUM] = tiles[column, row];
 								}
 								else if (type == "editorEnemyHardWarp")
 								{
-									enemyWarps[2] = tiles[column, row];
+									enemyWarps[(int)CEnemy.eEnemyType.HARD] = tiles[column, row];
 								}
 								else if (type == "editorEnemyBossWarp")
 								{
-									enemyWarps[3] = tiles[column, row];
+									enemyWarps[(int)CEnemy.eEnemyType.BOSS] = tiles[column, row];
 								}
 								else if (type == "editorPlayerWarp1")
 								{

@@ -2595,10 +2595,10 @@ public class CRogueMode : MonoBehaviour
 
                             //get random room
                             float randRoom = UnityEngine.Random.value;
-                            // Perk 14 lowers this roll, raising the special-room chance. With no
+                            // PICKUPS_AMOUNT lowers this roll, raising the special-room chance. With no
                             // perk the threshold is 3%. A perk value of 3 adds 1%, giving a 4%
                             // chance.
-                            randRoom -= RankUp.perks[14].val / 300.0f;
+                            randRoom -= RankUp.perks[(int)CRogueRankUp.ePerkType.PICKUPS_AMOUNT].val / 300.0f;
                             // The check only runs on the first "column" element, while column is
                             // still -1. This means nothing from the level data has been built yet
                             // when the special room replaces it. Entrance and exit rooms never
@@ -2943,8 +2943,8 @@ public class CRogueMode : MonoBehaviour
         //2 = gem
         int ChoiceIndex = 0;
         float Choice = UnityEngine.Random.value;
-        Choice -= RankUp.perks[14].val / 300.0f;
-        // Perk 14 lowers this roll too. With no perk, below 0.05 gives gems (5%), below 0.18 gives
+        Choice -= RankUp.perks[(int)CRogueRankUp.ePerkType.PICKUPS_AMOUNT].val / 300.0f;
+        // PICKUPS_AMOUNT lowers this roll too. With no perk, below 0.05 gives gems (5%), below 0.18 gives
         // breakables (13%), and the rest gives currency (82%).
         if(Choice < 0.05f)
             ChoiceIndex = 2;
@@ -3066,8 +3066,8 @@ public class CRogueMode : MonoBehaviour
         }
 
         float chance = chanceOfFloorSpawn;
-        // Perk 13 adds whole percentage points. A value of 10 raises 15% to 25%.
-        chance += RankUp.perks[13].val / 100.0f;
+        // PICKUPS_CHANCE adds whole percentage points. A value of 10 raises 15% to 25%.
+        chance += RankUp.perks[(int)CRogueRankUp.ePerkType.PICKUPS_CHANCE].val / 100.0f;
         return UnityEngine.Random.value <= chance;
     }
 
@@ -3091,31 +3091,31 @@ public class CRogueMode : MonoBehaviour
     private bool shouldSpawnRandomWall()
     {
         float chance = chanceOfWall[getChanceIndex()];
-        // Perk 9 removes whole percentage points from the wall chance. A chance at or below zero
+        // LESS_WALLS removes whole percentage points from the wall chance. A chance of exactly zero
         // still passes when Random.value returns exactly 0.
-        chance -= RankUp.perks[9].val / 100.0f;
+        chance -= RankUp.perks[(int)CRogueRankUp.ePerkType.LESS_WALLS].val / 100.0f;
         return UnityEngine.Random.value <= chance;
     }
 
     private bool shouldSpawnHazard()
     {
         float chance = chanceOfHazard[getChanceIndex()];
-        // Hazards, turrets and timed hazards all share perk 10 as their reduction.
-        chance -= RankUp.perks[10].val / 100.0f;
+        // Hazards, turrets and timed hazards all share LESS_HAZARDS as their reduction.
+        chance -= RankUp.perks[(int)CRogueRankUp.ePerkType.LESS_HAZARDS].val / 100.0f;
         return UnityEngine.Random.value <= chance;
     }
 
     private bool shouldSpawnTurret()
     {
         float chance = chanceOfTurret[getChanceIndex()];
-        chance -= RankUp.perks[10].val / 100.0f;
+        chance -= RankUp.perks[(int)CRogueRankUp.ePerkType.LESS_HAZARDS].val / 100.0f;
         return UnityEngine.Random.value <= chance;
     }
 
     private bool shouldSpawnTimedHazard()
     {
         float chance = chanceOfTimedHazard[getChanceIndex()];
-        chance -= RankUp.perks[10].val / 100.0f;
+        chance -= RankUp.perks[(int)CRogueRankUp.ePerkType.LESS_HAZARDS].val / 100.0f;
         return UnityEngine.Random.value <= chance;
     }
 
@@ -3179,7 +3179,7 @@ public class CRogueMode : MonoBehaviour
         {
             //spawn health breakable
             float chance = chanceOfHealth[game.CurrentWorld, getChanceIndex()];
-            chance += RankUp.perks[15].val / 100.0f;
+            chance += RankUp.perks[(int)CRogueRankUp.ePerkType.HEALTH_CHANCE].val / 100.0f;
             if(UnityEngine.Random.value <= chance)
             {
                 Vector2 point = healthSpawns[UnityEngine.Random.Range(0, healthSpawns.Count)];
@@ -3206,17 +3206,17 @@ public class CRogueMode : MonoBehaviour
             // spawn points than the low bound, for example one point against a low bound of 2,
             // Range(2, 1) is called with the bounds reversed.
             int numEnemies  = UnityEngine.Random.Range(rangeLow, Mathf.Min(rangeHigh, enemySpawns.Count));
-            // Perk 11 removes a percentage of the rolled count, rounded down by the int cast. With
+            // LESS_ENEMIES removes a percentage of the rolled count, rounded down by the int cast. With
             // 3 enemies and a perk value of 40, 3 - (int)(3 * 0.4) = 3 - 1 = 2.
-            numEnemies      -= (int)(numEnemies * (RankUp.perks[11].val / 100.0f));
+            numEnemies      -= (int)(numEnemies * (RankUp.perks[(int)CRogueRankUp.ePerkType.LESS_ENEMIES].val / 100.0f));
 
             for(int i = 0; i < numEnemies; ++i)
             {
                 float eliteRoll                         = UnityEngine.Random.value;
-                // Perk 12 is taken off every tier's chance, so a large perk value pushes the
+                // LESS_ENEMYHEALTH is taken off every tier's chance, so a large perk value pushes the
                 // thresholds toward or below zero. More rolls then fall through every tier and
                 // spawn no enemy.
-                float eliteSub                          = RankUp.perks[12].val / 100.0f;
+                float eliteSub                          = RankUp.perks[(int)CRogueRankUp.ePerkType.LESS_ENEMYHEALTH].val / 100.0f;
 
                 // The boss, hard and medium thresholds add up, so one roll picks a tier. With
                 // index 0 and no perk, boss is below 0.05, hard below 0.20 and medium below 0.50.

@@ -11,8 +11,7 @@ using System.Collections.Generic;
 public class CRogueRankUp : MonoBehaviour {
 	
 	/// <summary>
-	/// Values are used as indices into perks, so the order here must match the perks array and the
-	/// hard-coded indices in the roll methods below.
+	/// Values are used as indices into perks, so the order here must match the perks array.
 	/// </summary>
 	public enum ePerkType {
 		CRITICAL_CHANCE,
@@ -124,12 +123,12 @@ public class CRogueRankUp : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// perks[0].val is a percent chance; at val 15 a roll below 0.15 returns perks[1].val as bonus
-	/// damage, otherwise 0.
+	/// The critical chance perk's val is a percent chance; at val 15 a roll below 0.15 returns the
+	/// critical amount perk's val as bonus damage, otherwise 0.
 	/// </summary>
 	public int GetCriticalDamage() {
-		if( Random.value < (perks[0].val/100.0f) )
-			return perks[1].val;
+		if( Random.value < (perks[(int)ePerkType.CRITICAL_CHANCE].val/100.0f) )
+			return perks[(int)ePerkType.CRITICAL_AMOUNT].val;
 		return 0;
 	}
 
@@ -138,33 +137,33 @@ public class CRogueRankUp : MonoBehaviour {
 	/// never succeeds, since randomVal is never below 0.
 	/// </summary>
 	public int DidCounter( float randomVal ) {
-		if( randomVal < (perks[3].val/100.0f) )
-			return perks[4].val;
+		if( randomVal < (perks[(int)ePerkType.COUNTER_CHANCE].val/100.0f) )
+			return perks[(int)ePerkType.COUNTER_AMOUNT].val;
 		return 0;
 	}
 
 	public bool DidBlock( float randomVal ) {
-		if( randomVal < (perks[2].val/100.0f) )
+		if( randomVal < (perks[(int)ePerkType.BLOCK_CHANCE].val/100.0f) )
 			return true;
 		return false;
 	}
 
 	public int DidLeech( float randomVal ) {
-		if( randomVal < (perks[5].val/100.0f) )
-			return perks[6].val;
+		if( randomVal < (perks[(int)ePerkType.LEECH_CHANCE].val/100.0f) )
+			return perks[(int)ePerkType.LEECH_AMOUNT].val;
 		return 0;
 	}
 
 	public int CanChain( float randomVal ) {
-		if( randomVal < (perks[7].val/100.0f) )
-			return perks[8].val;
+		if( randomVal < (perks[(int)ePerkType.CHAIN_CHANCE].val/100.0f) )
+			return perks[(int)ePerkType.CHAIN_AMOUNT].val;
 		return 0;
 	}
 
 	public bool ShouldRevive() {
 		
 		float randomVal = Random.value;
-		float perkValGoal = perks[17].val/100.0f;
+		float perkValGoal = perks[(int)ePerkType.REVIVE_CHANCE].val/100.0f;
 		
 		Debug.Log( "ShouldRevive() - " + randomVal + " / " + perkValGoal );
 		
