@@ -92,7 +92,7 @@ public static class GameScene
 		["pfbTurret*"] = (new[] { "turret" }, new[] { typeof(CTurret) }),
 	};
 
-	// Array lengths where the code indexes past the default of 4.
+	// Array lengths other than the default of 4: where the code indexes past it, and the lotto's 3 shields.
 	static readonly Dictionary<string, int> Lengths = new Dictionary<string, int>
 	{
 		["wallTop"] = 5, ["wallBottom"] = 5, ["wallLeft"] = 9, ["wallRight"] = 9, ["pfbProps"] = 16,

@@ -203,8 +203,7 @@ public class CEnemy : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The damage popup is shown before health changes, so overkill damage still shows the full
-	/// amount.
+	/// The damage popup shows the full amount, even when it exceeds the remaining health.
 	/// </summary>
 	public void Damage( int amount, bool doRecoil )
 	{		

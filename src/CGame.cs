@@ -2097,7 +2097,7 @@ public class CGame : MonoBehaviour
 				MusicManager.DuckGameMusic();
 
 				// While a rogue rank-up is showing, the HUD stays up and is removed half a second
-				// later from FixedUpdate, after which the pause UI opens.
+				// later from FixedUpdate, which then opens the rank-up through OnPause.
 				if (isRogue == false || RogueMode.RankingUp == false)
 				{
 					SoundManager.PlaySound(SoundManager.soundEffectWhooshQuick, false);
@@ -2560,7 +2560,7 @@ public class CGame : MonoBehaviour
 					loadedRogue = true;
 
 					// Starting from spell select, or dying without continuing, begins a fresh run;
-					// leaving a maze loads the next maze; any other path reloads the current room.
+					// leaving a maze loads the next maze; any other path loads currentRogueRoom.
 					if ((previousState == CGame.eGameState.ROGUE_SPELLSELECT) || ((previousState == CGame.eGameState.DEAD) && (RogueMode.DidContinue == false)))
 					{
 						uiRogueSpellSelectObj.SetActive(false);
@@ -3028,7 +3028,7 @@ public class CGame : MonoBehaviour
 		else
 		{
 			float chanceOfSpawn = RogueMode.ChanceOfSpecialPickup;
-			// Special-chance perk points count half; for example a value of 10 adds 0.05.
+			// Pickups-amount perk points count half; for example a value of 10 adds 0.05.
 			chanceOfSpawn += RogueMode.RankUp.perks[(int)CRogueRankUp.ePerkType.PICKUPS_AMOUNT].val / 200.0f;
 			
 			return (Random.value < chanceOfSpawn);
@@ -3042,8 +3042,8 @@ public class CGame : MonoBehaviour
 			(RogueMode.currentRogueRoom.tiles[column-1, row].pickupType == CPickup.ePickupType.NONE) &&
 			(RogueMode.currentRogueRoom.tiles[column-1, row].breakableType == CBreakable.eBreakableType.NONE))
 		{
-			// The check looks at the tile being spawned from, not the neighbour; no pickup spawns
-			// next to the centre teleport of an exit room, nor within 1.5 units of the player.
+			// The check looks at the tile being spawned from, not the neighbour: a drop on the centre
+			// teleport of an exit room stays there, and none moves within 1.5 units of the player.
 			if (tileIsTeleport(column, row) || (Vector3.Distance(tiles[column-1, row], player.gameObject.transform.position) < 1.5f))
 			{
 				return false;
@@ -4347,8 +4347,8 @@ public class CGame : MonoBehaviour
 	private void setRoomScrollPositions()
 	{
 		roomScrollPositions = new float[50];
-		// Map offsets, one per room; room n uses index n-1, and all lie within the scroll limits
-		// used in ScrollMap.
+		// Map offsets, one per room; room n uses index n-1. Room 1's sits just above ScrollMap's top
+		// limit, which clamps it on the next step.
 		roomScrollPositions[0]  =  -3.2f;
 		roomScrollPositions[1]  =  -6.0f;
 		roomScrollPositions[2]  =  -9.0f;

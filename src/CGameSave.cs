@@ -7,8 +7,8 @@ using UnityEngine.UI;
 /// <summary>
 /// Keeps the player's progress in PlayerPrefs and mirrors it in memory: settings, gold, gems,
 /// free-run best scores, saved spells, area and room stats, and redeemed codes. Every key name is
-/// built from the string fields below, so renaming any of them loses the existing saves for that
-/// key.
+/// built from the string fields below, so changing the value of any of them loses the existing
+/// saves for that key.
 /// </summary>
 public class CGameSave : MonoBehaviour
 {
@@ -420,7 +420,7 @@ public class CGameSave : MonoBehaviour
         // disable
         game.uiShopBeatLevel.interactable = false;
         // A purchased beat-room cannot be bought again in the same shop visit. The button is
-        // disabled and every label and icon is dimmed to half alpha.
+        // disabled, its labels are dimmed to half alpha and its images are greyed.
         Image im = game.uiShopBeatLevel.gameObject.GetComponent<Image>();
         im.color = new Color(0.5f, 0.5f, 0.5f, 1.0f);
 

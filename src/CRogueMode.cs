@@ -3642,7 +3642,7 @@ public class CRogueMode : MonoBehaviour
         int row                                                     = 0;
         int lowIndex;
         int high_index;
-        // The existing comments give 1-6, but int Random.Range excludes its upper bound, so 1 to 5
+        // The comments below give 1-6, but int Random.Range excludes its upper bound, so 1 to 5
         // are picked. Example: maze 3 -> lowIndex 31, high 36, picks 31..35.
         if(numMazesVisited < mazeDifficultyDepth - 1)
         {
@@ -3869,7 +3869,7 @@ public class CRogueMode : MonoBehaviour
 
     /// <summary>
     /// Score table indices do not follow area order. Frozen alone is 2 and gadget alone is 1. The
-    /// listing above is the mapping the code uses.
+    /// listing below is the mapping the code uses.
     /// </summary>
     public int GetFreeRunAreaComboIndex()
     {

@@ -269,7 +269,7 @@ public class CRogueRankUp : MonoBehaviour {
 			// be pressed only after PERK3LOCK.
 			selectionIndices = new int[]{ -1, -1, -1 };
 			
-			// Every slot draws from a fresh copy, so removals for this rank-up never shrink
+			// Each rank-up draws from a fresh copy, so removals for this rank-up never shrink
 			// availablePerks. Needs at least three entries or a later draw indexes an empty list.
 			slotViewAvailablePerks = new List<int>();
 			for( int i = 0; i < availablePerks.Count; i++ )
@@ -590,8 +590,8 @@ public class CRogueRankUp : MonoBehaviour {
 		availablePerks = new List<int>();
 		
 		availablePerks.Add( (int)ePerkType.CRITICAL_CHANCE );
-		// Arguments after the type follow CPerk.Initialize; AMOUNT perks pass false and are kept
-		// out of availablePerks until unlocked.
+		// Arguments after the type follow CPerk.Initialize; the combat AMOUNT perks are kept out of
+		// availablePerks until their chance perk is first picked.
 		perks[(int)ePerkType.CRITICAL_CHANCE].Initialize( ePerkType.CRITICAL_CHANCE, 0, 15, true, "Critical\nChance", game );
 		perks[(int)ePerkType.CRITICAL_AMOUNT].Initialize( ePerkType.CRITICAL_AMOUNT, 1, 1, false, "Critical\nDamage", game );
 

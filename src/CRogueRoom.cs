@@ -24,7 +24,7 @@ public class CRogueRoom {
 		if( roomType == "editorBlank" ) {
 			tiles = null;
 		} else {
-			// Indexed [row, column]: 5 rows by 9 columns.
+			// Indexed [column, row]: 5 columns by 9 rows, as CGame.tiles.
 			tiles = new CRogueTile[5,9];
 			for( int j = 0; j < 5; j++ ) {
 				for( int i = 0; i < 9; i++ ) {

@@ -98,7 +98,7 @@ public class CRogueSpellGet : MonoBehaviour
 	float					transitionTime		= 0f;
 	
 	/// <summary>
-	/// The spinner starts at shieldsDropPos and moves down at 14 units per step until it is below
+	/// The spinner starts at shieldsDropPos and moves down at 14 units a second until it is below
 	/// shieldsSpinPos. From 24.0 to -2.5 that is 26.5 units, about 1.9 seconds of movement.
 	/// </summary>
 	float					shieldsSpinPos		= -2.5f;

@@ -303,8 +303,8 @@ public class CRogueSpellSelect : MonoBehaviour {
 						scrollPos = hit.point;
 
 						float newPos = spellsXform.anchoredPosition3D.x + scrollVelocity;
-						// Left limit puts the last spell at the origin; with no spells it is +12.5
-						// and the later check then clamps to 0.
+						// Left limit puts the last spell at the origin; with no spells it is +12.5,
+						// above the right limit of 0.
 						if( newPos < ( -uiSpellOffset * ( spells.Count - 1 ) ) ) {
 							newPos = ( -uiSpellOffset * ( spells.Count - 1 ) );
 						} else if( newPos > 0 ) {

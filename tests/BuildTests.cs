@@ -2,8 +2,8 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The build issue's jobs: progress saved to PlayerPrefs and loaded back, and the two placement
-// helpers other code may call.
+// Progress saved to PlayerPrefs and loaded back, and the two placement helpers other code may
+// call.
 public class BuildTests
 {
 	static string TempPrefs()

@@ -4,7 +4,7 @@ using Heyzap;
 using UnityEngine;
 using Xunit;
 
-// The menu and service jobs, from the handler a button calls to what is saved or shown, through the
+// The menus and services, from the handler a button calls to what is saved or shown, through the
 // game scene on the service stand-ins. Online scenes check the network against, and fetch their
 // reward feed (stubs/Services/RewardFeed.xml) from, a RewardFeedServer on this machine.
 public class MenuTests : System.IDisposable
@@ -185,7 +185,7 @@ public class MenuTests : System.IDisposable
 			Input.SetTouches(new Touch { position = new Vector2(540, 1200 - 100 * i), phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved });
 			StubEngine.Run(0.05f);
 		}
-		// 400 pixels down is a sixth of the 40 units the screen shows; let go, the map slides on.
+		// 400 of the screen's 1920 pixels down are 8.33 of the 40 units it shows; let go, the map slides on.
 		float dragged = game.uiMapPathRectXform.anchoredPosition3D.y;
 		Assert.InRange(top - dragged, 8.3f, 8.4f);
 		Input.SetTouches();
