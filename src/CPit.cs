@@ -33,7 +33,7 @@ public class CPit : MonoBehaviour
 	Vector3 vecToTarget;
 	
 	/// <summary>
-	/// True while the floor is open far enough to swallow; set past 70 degrees from open and
+	/// True while the floor is open far enough to swallow; set within 70 degrees of open and
 	/// cleared within 20 degrees of closed.
 	/// </summary>
 	bool open;
@@ -88,10 +88,8 @@ public class CPit : MonoBehaviour
 		if (game.CurrentRoom <= game.RoomAssetManager.lavaAreaFloorColors.Length) {
 			// Use unique asset
 			floorColor = game.RoomAssetManager.lavaAreaFloorColors [game.CurrentRoom - 1];
-			floorColor = game.RoomAssetManager.lavaAreaFloorColors [game.CurrentRoom - 1];
 		} else {
 			// Reuse unique asset
-			floorColor = game.RoomAssetManager.lavaAreaFloorColors [(game.CurrentRoom - 1) % game.RoomAssetManager.lavaAreaFloorColors.Length];
 			floorColor = game.RoomAssetManager.lavaAreaFloorColors [(game.CurrentRoom - 1) % game.RoomAssetManager.lavaAreaFloorColors.Length];
 		}
 		floorTopLeft.FindChild ("floor").gameObject.GetComponent<SpriteRenderer> ().color = floorColor;
@@ -125,7 +123,7 @@ public class CPit : MonoBehaviour
 
 		case ePitState.OPENING:
 			float angle = Quaternion.Angle (floorTopLeft.rotation, Quaternion.Euler (topLeftOpen));
-			// Flags open once past the half way point, before the flaps finish turning.
+			// Flags open once within 70 degrees of open, before the flaps finish turning.
 			if (!open && angle < 70f) {
 				// Half open
 				open = true;
